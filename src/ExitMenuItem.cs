@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Quits the application when this menu entry is chosen.
+/// </summary>
+public class ExitMenuItem : MenuItem
+{
+    public override void PerformAction()
+    {
+        Application.Quit();
+    }
+}

@@ -1,0 +1,17 @@
+using _GameScripts;
+using UnityEngine;
+
+/// <summary>
+/// Has empty Start and Update methods and does nothing.
+/// </summary>
+public class QuitMenuItem : MonoBehaviour
+{
+    void Start()
+    {
+    }
+    
+    void Update()
+    {
+
+    }
+}

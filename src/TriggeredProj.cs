@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour.
+/// </summary>
+public class TriggeredProj : MonoBehaviour {
+
+    void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

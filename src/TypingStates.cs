@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Declared without a modifier, so only this assembly can use it.
+/// </summary>
+enum TypingStates { TYPING, IDLE }
