@@ -119,10 +119,10 @@ public class AchievementManager : MonoBehaviour
 
     public void SetStat(Stat  type, int amount)
     {
-	    // The Standalone channel silently ignores stat changes.
+	    // The Direct channel silently ignores stat changes.
 	    switch (Settings.BuildChannel)
 	    {
-			case Settings.DistributionChannel.Standalone:
+			case Settings.DistributionChannel.Direct:
 				break;
 			case Settings.DistributionChannel.Steam:
 				SetSteamStat(type, amount);
@@ -148,7 +148,7 @@ public class AchievementManager : MonoBehaviour
     {
 	    switch (Settings.BuildChannel)
 	    {
-		    case Settings.DistributionChannel.Standalone:
+		    case Settings.DistributionChannel.Direct:
 			    break;
 		    case Settings.DistributionChannel.Steam:
 			    UnlockSteamAchievement(type);

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// MAP is the only member and has value 0, so defaults also resolve to MAP.
+/// MAP has value 0, so defaults resolve to MAP; ACTION (1) is the one U reads.
 /// </summary>
 public enum ButtonType { 
-    MAP
+    MAP,
+    ACTION
 }

@@ -176,6 +176,17 @@ public class CameraFollow : MonoBehaviour
 
 	private void LateUpdate()
 	{
+		// A scene transition runs on unscaled time, since game time is frozen until it finishes.
+		if (_sceneTransition)
+		{
+			float progress = (Time.unscaledTime - _transitionStartTime) / TransitionDuration;
+			_this.position = Vector2.Lerp(_transitionStart, _transitionEnd, progress);
+			if (progress >= 1)
+			{
+				FinishSceneTransition();
+			}
+		}
+
 		// The whole target position is scaled, so a ratio below 1 pulls the camera toward the
 		// world origin.
 		transform.position = Vector3.Lerp(transform.position, target.transform.position * _distanceRatio, _speed * Time.deltaTime);
@@ -299,7 +310,7 @@ public class CameraFollow : MonoBehaviour
 			_currentZone = _zoneDataManager.GetZoneData(zone);
 		}
 		
-		// When this returns true, the transition stays pending with time frozen. Otherwise it
+		// When this returns true, LateUpdate runs the transition with time frozen. Otherwise it
 		// completes at once.
 		if (_gameManager.HasZoneTransistionBeenHandled(true))
 		{

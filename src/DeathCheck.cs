@@ -71,7 +71,7 @@ public class DeathCheck : MonoBehaviour
             RaycastHit2D obstacleHit = Physics2D.BoxCast(_posLastFrame, m_Bounds, 0.0f, (Vector2)pos - _posLastFrame, ((Vector2)pos - _posLastFrame).magnitude, m_Obstacles);
             bool overlapObstacle = Physics2D.OverlapBox(pos, m_Bounds, 0.0f, m_Obstacles);
 
-            GameObject enemyHit = Physics2D.BoxCast(_posLastFrame, m_Bounds, 0.0f, (Vector2)pos - _posLastFrame, ((Vector2)pos - _posLastFrame).magnitude, _enemies).collider;
+            GameObject enemyHit = Physics2D.BoxCast(_posLastFrame, m_Bounds, 0.0f, (Vector2)pos - _posLastFrame, ((Vector2)pos - _posLastFrame).magnitude, _enemies).collider?.gameObject;
             bool overlapEnemy = Physics2D.OverlapBox(pos, m_Bounds, 0.0f, _enemies);
             // Must be updated every frame. Teleports go through InformOfTeleport, so the next
             // sweep does not span the jump.

@@ -20,7 +20,7 @@ public class DevCharSwap : MonoBehaviour
         // HedgeMaze0CS, which must be in the build settings.
         if(Input.GetKeyDown(KeyCode.Alpha1))
         {
-            GlobalVars.instance.m_SelectedCharacter = PlayerVariation.MainCharacters.Explodo;
+            PlayerPrefs.SetString("Character", PlayerVariation.MainCharacters.Explodo.ToString());
             if (m_StartGame)
             {
                 SceneManager.LoadScene("HedgeMaze0CS");
@@ -28,7 +28,7 @@ public class DevCharSwap : MonoBehaviour
         }
         else if (Input.GetKeyDown(KeyCode.Alpha2))
         {
-            GlobalVars.instance.m_SelectedCharacter = PlayerVariation.MainCharacters.Penny;
+            PlayerPrefs.SetString("Character", PlayerVariation.MainCharacters.Penny.ToString());
             if (m_StartGame)
             {
                 SceneManager.LoadScene("HedgeMaze0CS");
@@ -36,7 +36,7 @@ public class DevCharSwap : MonoBehaviour
         }
         else if (Input.GetKeyDown(KeyCode.Alpha3))
         {
-            GlobalVars.instance.m_SelectedCharacter = PlayerVariation.MainCharacters.Manwell;
+            PlayerPrefs.SetString("Character", PlayerVariation.MainCharacters.Manwell.ToString());
             if (m_StartGame)
             {
                 SceneManager.LoadScene("HedgeMaze0CS");
@@ -44,7 +44,7 @@ public class DevCharSwap : MonoBehaviour
         }
         else if (Input.GetKeyDown(KeyCode.Alpha4))
         {
-            GlobalVars.instance.m_SelectedCharacter = PlayerVariation.MainCharacters.Brutine;
+            PlayerPrefs.SetString("Character", PlayerVariation.MainCharacters.Brutine.ToString());
             if (m_StartGame)
             {
                 SceneManager.LoadScene("HedgeMaze0CS");

@@ -1,5 +1,4 @@
 using System;
-using _GameScripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -160,8 +160,8 @@ public class EndlessWave : MonoBehaviour, IWaveManager
     {
         _totalSpawned++;
 
-        //Don't let them mess around on Rest
-        if (MusicManager.Section == MusicManager.MusicSection.Rest && _totalSpawned % 2 == 0 && !_spawningBossCompanions) return;
+        //Don't let them mess around in the peaceful Intro
+        if (MusicManager.Section == MusicManager.MusicSection.Intro && _totalSpawned % 2 == 0 && !_spawningBossCompanions) return;
 
         if (MusicManager.Section == MusicManager.MusicSection.CoolOff && _totalSpawned % 3 == 0 && !_spawningBossCompanions) return;
 

@@ -109,7 +109,7 @@ public class GameManager : MonoBehaviour
     /*Arena Properties*/
     [SerializeField] private List<ArenaData> _arenas = new();
     [SerializeField] private GameObject _gridObject;
-    private ArenaData mCurrentArenaData = null;
+    private ArenaData mCurrentArenaData = default;
 
     /*HUD elements*/
     //show/hide HUD
@@ -1079,5 +1079,36 @@ public static class ExtensionMethods
     public static float GetGroundAngle (this Transform trans)
     {
         return Vector3.Angle(Vector3.up, trans.forward);
+    }
+
+    /// <summary>
+    /// Pads with leading zeros to digits, then keeps the first shown characters; e.g. 45 with 3 and
+    /// 2 gives "04".
+    /// </summary>
+    public static string ToZeroFilledString(this int value, int digits, int shown = int.MaxValue)
+    {
+        string s = value.ToString("D" + digits);
+        return s.Length > shown ? s.Substring(0, Mathf.Max(0, shown)) : s;
+    }
+
+    /// <summary>
+    /// Steps and wraps into 0..count-1 both ways; e.g. 0 stepped by -1 with count 4 gives 3.
+    /// </summary>
+    public static int AddLooped(this int value, int step, int count)
+    {
+        return ((value + step) % count + count) % count;
+    }
+
+    public static float Abs(this float value)
+    {
+        return Mathf.Abs(value);
+    }
+
+    /// <summary>
+    /// Seconds to whole milliseconds, truncated like U.TimeInMilliseconds.
+    /// </summary>
+    public static long toMillis(this float seconds)
+    {
+        return (long)(seconds * 1000);
     }
 }

@@ -139,7 +139,7 @@ public struct LevelStats
 		m_WaitingToLoadCutscene = true;
 	}
 
-	public void LoadCutscene(float delay)
+	public void LoadCutscene(float delay = 0)
 	{
 		m_Timer = Time.unscaledTime;
 		m_Delay = delay;
@@ -148,7 +148,7 @@ public struct LevelStats
 		m_WaitingToLoadCutscene = true;
 	}
 
-	public void LoadLevel(float delay)
+	public void LoadLevel(float delay = 0)
 	{
 		m_Timer = Time.unscaledTime;
 		m_Delay = delay;

@@ -1,4 +1,3 @@
-using Level;
 using UnityEngine;
 
 public class MusicTrigger : TriggerWhenPlayerNear, IRemoteTrigger {
@@ -17,6 +16,7 @@ public class MusicTrigger : TriggerWhenPlayerNear, IRemoteTrigger {
 	}
 
 	protected override void Triggered() {
+		base.Triggered();
 		MusicManagerSingle.instance.SetNewIntensity(m_Intensity);
 	}
 

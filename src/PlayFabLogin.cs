@@ -13,7 +13,6 @@ public class PlayFabLogin : MonoBehaviour
 
     public void Start()
     {
-        PlayerPrefs.DeleteAll();
         if (!PlayerPrefs.HasKey("CustomID"))
         {
             TryRandomID();
@@ -23,7 +22,7 @@ public class PlayFabLogin : MonoBehaviour
             PlayFabClientAPI.LoginWithCustomID(
             new LoginWithCustomIDRequest
             {
-                CustomId = PlayerPrefs.GetString("PlayFabID"),
+                CustomId = PlayerPrefs.GetString("CustomID"),
 
             }, OnLoginSuccess, OnLoginFailure);
         }
@@ -31,6 +30,7 @@ public class PlayFabLogin : MonoBehaviour
 
     private void OnLoginSuccess(LoginResult result)
     {
+        PlayFabManager.instance.LoggedIn = true;
         // The ID and PlayFabId are stored only when the account is new.
         if (result.NewlyCreated)
         {

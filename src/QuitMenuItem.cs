@@ -1,4 +1,3 @@
-using _GameScripts;
 using UnityEngine;
 
 /// <summary>

@@ -80,6 +80,12 @@ public class RoomObject : MonoBehaviour
         Destroy(left ? _blockerLeft : _laserLeft);
         Destroy(right ? _blockerRight : _laserRight);
 
+        // Enemies register with their room in Start, so they are handed it first.
+        foreach (EnemyHealth enemy in GetComponentsInChildren<EnemyHealth>(true))
+        {
+            enemy.SetRoom(this);
+        }
+
         // Empty rooms have no enemies to clear, so they open at once.
         if(type == RoomType.Empty)
         {
@@ -173,14 +179,4 @@ public class RoomObject : MonoBehaviour
         }
         return _roomManager;
     }
-}
-
-
-public enum Direction
-{
-    UP,
-    DOWN,
-    LEFT,
-    RIGHT,
-    NONE
 }

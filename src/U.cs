@@ -1,16 +1,5 @@
 using UnityEngine;
 
-public enum ButtonType
-{
-    ACTION
-}
-
-public enum AxisType
-{
-    HORIZONTAL, VERTICAL, RHORIZONTAL, RVERTICAL
-}
-
-
 public class U
 {
     #region public methods
