@@ -992,6 +992,7 @@ public class Aim : MonoBehaviour
         if (!m_WeaponOverHeating)
         {
             m_CurrentAmmo = Mathf.Clamp(m_CurrentAmmo + extraAmmo, 0, m_MaxAmmo);
+            UpdateBulletUI(false, false);
         }
     }
 
