@@ -145,6 +145,13 @@ public class ScoreManager : MonoBehaviour
         if (!m_LevelEnded)
         {
             m_TimerText.text = Utils.GetFormattedTimeString(Time.unscaledTime - m_TimeLevelStarted);
+            // Share of the grace period gone since the last increase; the bar shows what is left.
+            m_Ratio = Mathf.InverseLerp(m_TimeLastIncreased, m_TimeLastIncreased + m_ActualGracePeriod, Time.time);
+            m_MultiBar.fillAmount = 1 - m_Ratio;
+            if (m_Ratio == 1)
+            {
+                ResetMultiplier();
+            }
         }
     }
 
@@ -182,7 +189,7 @@ public class ScoreManager : MonoBehaviour
         }
         m_TimeLastIncreased = Time.time;
         m_MultiBar.fillAmount = 1.0f;
-        m_MultiText.text = m_Multiplier.ToString();
+        m_MultiText.text = "x" + m_Multiplier.ToString();
 
         if (m_Multiplier >= 100.0f && _canRegainMultiplier)
         {
@@ -287,8 +294,8 @@ public class ScoreManager : MonoBehaviour
         // popup.
         ulong addTo = m_Score + (ulong)(sap.Value * m_Multiplier);
 
-        // The cast to uint keeps only the low 32 bits of the sum.
-        m_Score = addTo >= ulong.MaxValue ? ulong.MaxValue : (uint)(addTo);
+        // The whole ulong sum is kept, so a score past uint.MaxValue does not wrap.
+        m_Score = addTo >= ulong.MaxValue ? ulong.MaxValue : addTo;
 
         IncreaseMultiplier(sap.MultiplierMultiplier);
 

@@ -193,6 +193,7 @@ public class OnlineTests : SceneTest
         vars.PlayerHealth = player.AddComponent<PlayerHealth>();
         vars.Score = Make("Score").AddComponent<ScoreManager>();
         Host.Set(vars.Score, "m_TimerText", Make("Timer").AddComponent<Text>());
+        Host.Set(vars.Score, "m_MultiBar", Make("MultiBar").AddComponent<Image>());
         return vars.Score;
     }
 

@@ -81,6 +81,7 @@ public class StoryTests : SceneTest
         Host.Set(health, "m_BleedPopup", Make("BleedPopup"));
         Host.Set(health, "m_DangerBarBG", Make("DangerBar"));
         var score = Host.Set(Add<ScoreManager>("Score"), "m_TimerText", Add<Text>("Timer"));
+        Host.Set(score, "m_MultiBar", Add<Image>("MultiBar"));
         var vars = Add<PublicVars>("PublicVars");
         vars.Player = player; vars.PlayerHealth = health; vars.Score = score; vars.Music = music; vars.StoryLevel = true;
         return score;
