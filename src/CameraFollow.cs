@@ -140,20 +140,20 @@ public class CameraFollow : MonoBehaviour
 		shakeSpeedRegular = shakeSpeed;
 
 		// shake_amount 3 maps to 3, 2 to 1, 1 to 0.6 and 0 to 0.2. Any other value turns shake
-		// off. A missing key reads as 0, so it gives 0.2.
-		if (PlayerPrefs.GetInt("shake_amount") == 3)
+		// off. A missing key reads as ShakeMenuItem's default 2 ("Full"), so it gives 1.
+		if (PlayerPrefs.GetInt("shake_amount", 2) == 3)
 		{
 			preferenceScale = 3;
 		}
-		else if (PlayerPrefs.GetInt("shake_amount") == 2)
+		else if (PlayerPrefs.GetInt("shake_amount", 2) == 2)
 		{
 			preferenceScale = 1;
 		}
-		else if (PlayerPrefs.GetInt("shake_amount") == 1)
+		else if (PlayerPrefs.GetInt("shake_amount", 2) == 1)
 		{
 			preferenceScale = 0.6f;
 		}
-		else if (PlayerPrefs.GetInt("shake_amount") == 0)
+		else if (PlayerPrefs.GetInt("shake_amount", 2) == 0)
 		{
 			preferenceScale = 0.2f;
 		}

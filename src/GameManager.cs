@@ -411,7 +411,7 @@ public class GameManager : MonoBehaviour
 
         string statsText = "";
         // These prefs are read again on every frame, and a missing key reads as 0, which means the
-        // line is hidden. statsText is built here but no code shown assigns it to _speedrunText.
+        // line is hidden. statsText is shown on _speedrunText.
         bool speedrunTimer = PlayerPrefs.GetInt(PREF_SPEEDRUN_TIMER) == 1;
         bool grounded = PlayerPrefs.GetInt(PREF_STATS_GROUNDED) == 1;
         bool energyUsed = PlayerPrefs.GetInt(PREF_STATS_ENERGY) == 1;
@@ -459,6 +459,7 @@ public class GameManager : MonoBehaviour
                 statsText += U.HumanReadableSpeedrunFormat(Settings.instance.HardMode ? (int)(Time.unscaledTime.toMillis() - _hardModeStartTime) : (int)_currentTime);
             }
         }
+        _speedrunText.text = statsText;
 
         if (_quickReset == 1 && Input.GetButtonDown("Reload"))
         {

@@ -209,7 +209,7 @@ public class ModesTests : SceneTest
         gm.AchievementManager = managers.AddComponent<AchievementManager>();
         Host.Set(gm, "_arenas", new List<ArenaData> { new ArenaData { ArenaObject = Make("Arena"), DecalObjects = new GameObject[0] } });
         foreach (string f in new[] { "_miniHUD", "_blackLightGrid", "escapeIndicator" }) Host.Set(gm, f, Make(f));
-        Host.Set(gm, "escapeIndicatorText", Make("EscapeText").AddComponent<Text>());
+        foreach (string f in new[] { "escapeIndicatorText", "_speedrunText" }) Host.Set(gm, f, Make(f).AddComponent<Text>());
         return player;
     }
 
