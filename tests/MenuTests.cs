@@ -28,7 +28,6 @@ public class MenuTests : SceneTest
     /// <summary>The globals these tests touch outlive a scene: start and leave them as a fresh run has them.</summary>
     static void ResetGlobals()
     {
-        GlobalVars.instance = null; Settings.instance = null; PublicVars.instance = null;
         Settings.CurrentControlType = ControlType.XBOX; Settings.Mode = default;
     }
 

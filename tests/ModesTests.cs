@@ -11,10 +11,6 @@ public class ModesTests : SceneTest
 {
     public ModesTests()
     {
-        // Singletons of an earlier scene's objects: the engine would have destroyed them with that scene.
-        foreach (Type t in new[] { typeof(Gravity), typeof(GravityOld), typeof(GameManager), typeof(CameraFollow),
-                     typeof(AStarGrid), typeof(RoomManager), typeof(RoomPicker), typeof(SeaManager) })
-            Host.SetStatic(t, "instance", null);
         Debug.Logs.Clear();
     }
 

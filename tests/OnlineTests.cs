@@ -20,8 +20,6 @@ public class OnlineTests : SceneTest
 
     public OnlineTests()
     {
-        // A scene load destroys the last scene's singletons; the stand-in keeps the statics, so the host clears them.
-        LeaderboardUI.instance = null; GameManager.instance = null; Settings.instance = null; PlayFabManager.instance = null;
         Settings.BuildChannel = Settings.DistributionChannel.Steam;
         Settings.CurrentControlType = ControlType.XBOX;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;

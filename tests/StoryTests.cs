@@ -19,17 +19,6 @@ public class StoryTests : SceneTest
         ("m_BasicRanged", "basicRanged"), ("m_BasicHeatRanged", "basicHeat"), ("m_EyeBomb", "eyeBomb"), ("m_Shield", "shield"),
     };
 
-    // The engine starts each run with fresh statics; these singletons keep the first instance they see.
-    public StoryTests() { ClearSingletons(); }
-
-    public override void Dispose() { ClearSingletons(); base.Dispose(); }
-
-    static void ClearSingletons()
-    {
-        foreach (Type t in new[] { typeof(LevelManager), typeof(GameManager), typeof(MusicManagerSingle), typeof(DialogueManager) })
-            Host.SetStatic(t, "instance", null);
-    }
-
     static T Add<T>(string name, Vector3 pos = default) where T : Component => Make(name, pos).AddComponent<T>();
 
     static void Press(string button) { Input.PressButton(button); Host.Step(Dt); Input.ReleaseButton(button); }
