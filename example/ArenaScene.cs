@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// <summary>The parts of a built arena a test or the example reads or drives.</summary>
 public class Arena
 {
-    // Layers, named with LayerMask.SetLayerName.
+    // Layers.
     public const int PlayerLayer = 8, EnemyLayer = 9, WallLayer = 10, PlayerProjectileLayer = 11,
         EnemyProjectileLayer = 12, BloodBagLayer = 13, UpgradeLayer = 14, PickupLayer = 15;
 
@@ -105,14 +105,6 @@ public static class ArenaScene
         Settings.BuildChannel = Settings.DistributionChannel.Steam;
         MusicManager.Section = MusicManager.MusicSection.Intro;
 
-        LayerMask.SetLayerName(Arena.PlayerLayer, "Player");
-        LayerMask.SetLayerName(Arena.EnemyLayer, "Enemy");
-        LayerMask.SetLayerName(Arena.WallLayer, "Wall");
-        LayerMask.SetLayerName(Arena.PlayerProjectileLayer, "PlayerProjectile");
-        LayerMask.SetLayerName(Arena.EnemyProjectileLayer, "EnemyProjectile");
-        LayerMask.SetLayerName(Arena.BloodBagLayer, "BloodBag");
-        LayerMask.SetLayerName(Arena.UpgradeLayer, "Upgrade");
-        LayerMask.SetLayerName(Arena.PickupLayer, "Pickup");
 
         var a = new Arena { StartingPosition = Vector3.zero };
         LayerMask walls = Arena.Walls, enemies = Arena.Enemies, player = Arena.Mask(Arena.PlayerLayer);

@@ -58,7 +58,7 @@ static class Program
             if (a.LeaderboardObject.activeSelf && a.LeaderboardRanks[0].text != "") break;
         }
 
-        Console.WriteLine($"shots fired: {shots}, score {a.ScoreManager.Score}, kills {a.PublicVars.m_KilledEnemies.Count}, errors {Host.Errors.Count}");
+        Console.WriteLine($"shots fired: {shots}, score {a.ScoreManager.Score}, kills {a.PublicVars.m_KilledEnemies.Count}");
         if (!a.PublicVars.PlayerDead)
             Console.WriteLine("Run ended: still alive after a minute.");
         else

@@ -12,8 +12,6 @@ public class EnemyCounter : MonoBehaviour
 
     private int m_Count;
 
-    public int Count => m_Count;
-
     void Awake()
     {
         instance = this;
@@ -27,7 +25,7 @@ public class EnemyCounter : MonoBehaviour
 
     public void RemoveEnemy()
     {
-        m_Count = Mathf.Max(0, m_Count - 1);
+        m_Count--;
         m_Text.text = m_Count.ToString();
     }
 }

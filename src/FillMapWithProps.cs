@@ -24,8 +24,6 @@ public class FillMapWithProps : MonoBehaviour
         }
         m_Placed.Clear();
 
-        if (m_Props == null || m_Props.Length == 0) return;
-
         for (int x = 0; x < size.x; x++)
         {
             for (int y = 0; y < size.y; y++)

@@ -1089,7 +1089,7 @@ public static class ExtensionMethods
     public static string ToZeroFilledString(this int value, int digits, int shown = int.MaxValue)
     {
         string s = value.ToString("D" + digits);
-        return s.Length > shown ? s.Substring(0, Mathf.Max(0, shown)) : s;
+        return s.Length > shown ? s.Substring(0, shown) : s;
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ public class RegularJump : MonoBehaviour
 
     protected virtual void TryJump()
     {
-        if (grav.Grounded && !grav.Dead)
+        if (grav.Grounded)
         {
             StartJump();
         }
@@ -38,7 +38,7 @@ public class RegularJump : MonoBehaviour
     {
         grav.SetVelocity(m_JumpForce);
         m_JumpStartTime = Time.time;
-        if (m_JumpSFX) grav.PlayClip(m_JumpSFX);
+        grav.PlayClip(m_JumpSFX);
         mvmt.Anim.SetTrigger("Jump");
     }
 }

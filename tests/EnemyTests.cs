@@ -189,7 +189,7 @@ public class EnemyTests : SceneTest
         Vector3[] from = four.Select(p => p.transform.position).ToArray();
         Vector3[] fromTwo = two.Select(p => p.transform.position).ToArray();
         Host.Run(0.5f);
-        var dirs = four.Select((p, i) => Vector3.Normalize(p.transform.position - from[i])).ToList();
+        var dirs = four.Select((p, i) => (p.transform.position - from[i]).normalized).ToList();
         foreach (Vector3 d in new[] { Vector3.right, Vector3.up, Vector3.left, Vector3.down })
             Assert.Contains(dirs, v => (v - d).magnitude < 0.01f);
         Assert.Equal(new[] { 1f, -1f }, two.Select((p, i) => Mathf.Sign(p.transform.position.y - fromTwo[i].y)).OrderByDescending(x => x));

@@ -142,8 +142,8 @@ public class OnlineTests : SceneTest
     [Fact]
     public void J22_UploadKeepsTheBetterStoredScore()
     {
-        SteamHost.SeedScore("HighScore", Me, null, 9000);
-        SteamHost.SeedScore("HighScoreWeekly", Me, null, 3000);
+        SteamHost.SeedScore("HighScore", Me, "Player", 9000);
+        SteamHost.SeedScore("HighScoreWeekly", Me, "Player", 3000);
         LeaderboardUI ui = BuildTable();
         ui.UploadScore(5000);
         Host.Steps(2);
@@ -198,9 +198,11 @@ public class OnlineTests : SceneTest
     [Fact]
     public void J23_SteamAchievementsAndKillStat()
     {
+        Arena a = ArenaScene.Build(waves: false, music: false);
         SteamHost.SeedStat("NumKills", 40);
-        ScoreManager score = BuildRun(out AchievementManager achievements);
         Host.Steps(3);
+        ScoreManager score = a.ScoreManager;
+        AchievementManager achievements = a.GameManager.AchievementManager;
 
         for (int i = 0; i < 50; i++) score.EnemyDied();
         Assert.True(SteamHost.IsAchieved("50_Kill_Round"));

@@ -7,12 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public class Sprite : Object { public Sprite() { } public Sprite(string name) { this.name = name; } }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class Material : Object { public Color color = Color.white; public void SetFloat(string n, float v) { Floats[n] = v; } public float GetFloat(string n) => Floats.TryGetValue(n, out float v) ? v : 0; [NonSerialized] public Dictionary<string, float> Floats = new Dictionary<string, float>(); }
-    public class Mesh : Object { }
-    public class GUISkin : Object { }
-    public class Font : Object { }
+    public class Material : Object { }
 
     public class TextAsset : Object
     {
@@ -20,16 +15,14 @@ namespace UnityEngine
         public TextAsset(string text) { m_Text = text; }
         [SerializeField] private string m_Text = "";
         public string text => m_Text;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(m_Text);
         public override string ToString() => m_Text;
     }
 
     public class Renderer : Behaviour
     {
-        public Material material, sharedMaterial;
+        public Material material;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
     }
 
     public class SpriteRenderer : Renderer
@@ -43,69 +36,35 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public Color startColor = Color.white, endColor = Color.white;
-        public float time = 1, startWidth = 1, endWidth = 1;
-        public bool emitting = true;
-        public void Clear() { ClearCount++; }
-        [NonSerialized] public int ClearCount;
+        public void Clear() { }
     }
 
-    public class LineRenderer : Renderer { public int positionCount; public void SetPosition(int i, Vector3 p) { } }
 
     public class ParticleSystem : Component
     {
-        public struct MainModule
-        {
-            internal ParticleSystem m_Owner;
-            public Color startColor { get { return m_Owner.m_StartColor; } set { m_Owner.m_StartColor = value; } }
-            public float duration => m_Owner.duration;
-            public bool loop { get { return m_Owner.loop; } set { m_Owner.loop = value; } }
-        }
-        public struct EmissionModule { public bool enabled; }
-        [SerializeField] internal Color m_StartColor = Color.white;
         public float duration = 1;
-        public bool loop, playOnAwake = true;
+        public bool loop;
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] float m_StartedAt;
-        public MainModule main => new MainModule { m_Owner = this };
-        public EmissionModule emission => new EmissionModule { enabled = true };
         public bool isPlaying => m_Playing && !m_Paused && (loop || Time.time - m_StartedAt < duration);
-        public bool isPaused => m_Paused;
-        public bool isStopped => !isPlaying && !m_Paused;
-        public bool IsAlive() => isPlaying;
-        public int particleCount => isPlaying ? 1 : 0;
         public void Play() { m_Playing = true; m_Paused = false; m_StartedAt = Time.time; }
-        public void Play(bool withChildren) => Play();
         public void Stop() { m_Playing = false; m_Paused = false; }
-        public void Stop(bool withChildren) => Stop();
         public void Pause() { m_Paused = true; }
-        public void Pause(bool withChildren) => Pause();
         public void Clear() { }
-        public void Clear(bool withChildren) { }
-        public void Emit(int count) { if (!m_Playing) Play(); }
     }
 
     public class RuntimeAnimatorController : Object { }
-    public class AnimatorOverrideController : RuntimeAnimatorController { public RuntimeAnimatorController runtimeAnimatorController; }
+    public class AnimatorOverrideController : RuntimeAnimatorController { }
 
     /// <summary>Records the triggers set and keeps the parameters; no animation is played.</summary>
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1;
         [NonSerialized] public readonly List<string> Triggers = new List<string>();
         [NonSerialized] public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
-        [NonSerialized] public readonly List<string> Played = new List<string>();
         public void SetTrigger(string name) { Triggers.Add(name); Parameters[name] = true; }
-        public void ResetTrigger(string name) { Parameters.Remove(name); }
         public void SetFloat(string name, float v) { Parameters[name] = v; }
         public void SetBool(string name, bool v) { Parameters[name] = v; }
-        public void SetInteger(string name, int v) { Parameters[name] = v; }
         public float GetFloat(string name) => Parameters.TryGetValue(name, out object v) && v is float f ? f : 0;
-        public bool GetBool(string name) => Parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public int GetInteger(string name) => Parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public void Play(string state) { Played.Add(state); }
-        public void Play(string state, int layer, float t) { Played.Add(state); }
-        public void Rebind() { }
     }
 
     public class AudioClip : Object
@@ -113,7 +72,6 @@ namespace UnityEngine
         public float length = 1;
         public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip(name, (float)lengthSamples / frequency);
     }
 
     /// <summary>No sound device: records what was played, scheduled, paused and stopped.</summary>
@@ -130,28 +88,19 @@ namespace UnityEngine
         [NonSerialized] double m_StartedAt;
         public bool isPlaying => !m_Paused && (m_Playing && (loop || clip == null || AudioSettings.dspTime - m_StartedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch))) || PlayedOneShots.Count > 0 && false);
         public void Play() { m_Playing = true; m_Paused = false; m_StartedAt = AudioSettings.dspTime; PlayCount++; }
-        public void Play(ulong delay) => Play();
         public void PlayOneShot(AudioClip c) { PlayedOneShots.Add(c); }
         public void PlayOneShot(AudioClip c, float volumeScale) { PlayedOneShots.Add(c); }
         public void PlayScheduled(double at) { Scheduled.Add((clip, at)); m_Playing = true; m_Paused = false; m_StartedAt = at; }
-        public void SetScheduledEndTime(double at) { }
         public void Stop() { m_Playing = false; m_Paused = false; }
         public void Pause() { m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
         public bool IsPaused => m_Paused;
     }
 
-    public class AudioListener : Behaviour { public static bool pause; public static float volume = 1; }
 
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5, aspect = 16f / 9f;
-        public bool orthographic = true;
-        public Color backgroundColor;
+        public float orthographicSize = 5;
         public static Camera main => Host.Objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
-        public Vector3 ScreenToWorldPoint(Vector3 p) => transform.position + new Vector3((p.x / Screen.width - 0.5f) * 2 * orthographicSize * aspect, (p.y / Screen.height - 0.5f) * 2 * orthographicSize, 0) - new Vector3(0, 0, transform.position.z - p.z);
-        public Vector3 WorldToScreenPoint(Vector3 p) => new Vector3(((p.x - transform.position.x) / (2 * orthographicSize * aspect) + 0.5f) * Screen.width, ((p.y - transform.position.y) / (2 * orthographicSize) + 0.5f) * Screen.height, p.z - transform.position.z);
-        public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
     }
 
     public struct Keyframe
@@ -168,8 +117,6 @@ namespace UnityEngine
         public AnimationCurve() { keys = new Keyframe[0]; }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
-        public int length => keys.Length;
         public float Evaluate(float t)
         {
             if (keys == null || keys.Length == 0) return Mathf.Clamp01(t);
@@ -185,12 +132,6 @@ namespace UnityEngine
     {
         static readonly System.Text.Json.JsonSerializerOptions s_Options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = false };
         public static T FromJson<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, s_Options);
-        public static string ToJson(object o) => System.Text.Json.JsonSerializer.Serialize(o, o.GetType(), s_Options);
-    }
-
-    public static class Resources
-    {
-        public static T Load<T>(string path) where T : Object => null;
     }
 }
 
@@ -203,29 +144,24 @@ namespace UnityEngine.Audio
     {
         [NonSerialized] public readonly Dictionary<string, float> Floats = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { Floats[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => Floats.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => Floats.Remove(name);
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour { public Color color = Color.white; public Material material; }
-    public class Text : Graphic { public string text = ""; public int fontSize = 14; public Font font; }
+    public class Graphic : Behaviour { public Color color = Color.white; }
+    public class Text : Graphic { public string text = ""; }
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public float fillAmount = 1;
-        public Type type;
-        public bool preserveAspect;
     }
 }
 
 namespace UnityEngine.Tilemaps
 {
     public class TileBase : ScriptableObject { }
-    public class Tile : TileBase { public Sprite sprite; public Color color = Color.white; }
+    public class Tile : TileBase { }
 
     /// <summary>A grid of cells holding tiles.</summary>
     public class Tilemap : Behaviour
@@ -237,12 +173,9 @@ namespace UnityEngine.Tilemaps
         public IEnumerable<Vector3Int> UsedCells => m_Cells.Keys;
         public void SetTile(Vector3Int p, TileBase t) { if (t == null) m_Cells.Remove(p); else m_Cells[p] = t; }
         public TileBase GetTile(Vector3Int p) => m_Cells.TryGetValue(p, out TileBase t) ? t : null;
-        public T GetTile<T>(Vector3Int p) where T : TileBase => GetTile(p) as T;
         public bool HasTile(Vector3Int p) => m_Cells.ContainsKey(p);
         public void ClearAllTiles() { m_Cells.Clear(); }
         public void SwapTile(TileBase from, TileBase to) { foreach (var k in m_Cells.Where(c => c.Value == from).Select(c => c.Key).ToList()) SetTile(k, to); }
-        public void RefreshAllTiles() { }
-        public void CompressBounds() { }
         public Vector3Int WorldToCell(Vector3 p) => new Vector3Int(Mathf.FloorToInt((p.x - transform.position.x) / cellSize.x), Mathf.FloorToInt((p.y - transform.position.y) / cellSize.y), 0);
         public Vector3 CellToWorld(Vector3Int c) => transform.position + new Vector3(c.x * cellSize.x, c.y * cellSize.y, 0);
         public Vector3 GetCellCenterWorld(Vector3Int c) => CellToWorld(c) + cellSize / 2;

@@ -12,20 +12,11 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int a = 3, int b = 3) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute(int l = 3) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class MinAttribute : Attribute { public MinAttribute(float min) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type u) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string n) { } }
-    [AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 
     public class Object
     {
@@ -36,7 +27,6 @@ namespace UnityEngine
         [NonSerialized] private int m_Id = s_NextId++;
 
         public virtual string name { get { return m_Name ?? ""; } set { m_Name = value; } }
-        public int GetInstanceID() => m_Id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : ReferenceEquals(a, b);
@@ -53,7 +43,6 @@ namespace UnityEngine
             if (t <= 0) { obj.m_DestroyQueued = true; Host.QueueDestroy(obj, -1); }
             else Host.QueueDestroy(obj, Time.time + t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj) { GameObject g = obj as GameObject ?? (obj as Component)?.gameObject; if (g != null) g.transform.root.gameObject.m_DontDestroy = true; }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, false, null, null);
@@ -62,7 +51,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Host.Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Host.Clone(original, parent, true, position, rotation);
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
         public static Object[] FindObjectsOfType(Type t)
         {
@@ -87,7 +75,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Asset;
         public int layer;
         public string tag = "Untagged";
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -99,7 +86,6 @@ namespace UnityEngine
             m_Components.Add(t);
             if (register) Host.Register(this);
         }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (Type c in components) AddComponent(c); }
 
         public Transform transform => (Transform)m_Components[0];
         public GameObject gameObject => this;
@@ -111,8 +97,6 @@ namespace UnityEngine
             m_ActiveSelf = value;
             Host.RefreshActivation(this);
         }
-        public bool CompareTag(string t) => tag == t;
-        public Scene scene => SceneManager.GetActiveScene();
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type t)
@@ -127,17 +111,11 @@ namespace UnityEngine
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type t) { foreach (Component c in m_Components) if (t.IsInstanceOfType(c)) return c; return null; }
-        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null && !(c is Object o && o == null); }
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)transform.FindInChildren(typeof(T), includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); transform.CollectInChildren(l, includeInactive); return l.ToArray(); }
         public T GetComponentInParent<T>() { for (Transform t = transform; t != null; t = t.parent) { Component c = t.gameObject.GetComponent(typeof(T)); if (c != null) return (T)(object)c; } return default; }
-        public void SendMessage(string method, object arg = null) { foreach (var mb in m_Components.OfType<MonoBehaviour>().ToList()) Host.Send(mb, method, arg == null ? Array.Empty<object>() : new[] { arg }); }
 
-        public static GameObject Find(string name) => Host.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => Host.Objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.Objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -147,15 +125,10 @@ namespace UnityEngine
         public Transform transform => m_GameObject?.transform;
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-        public bool CompareTag(string t) => m_GameObject.tag == t;
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => m_GameObject.GetComponent(t);
-        public bool TryGetComponent<T>(out T c) => m_GameObject.TryGetComponent(out c);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public void SendMessage(string method, object arg = null) => m_GameObject.SendMessage(method, arg);
     }
 
     public class Behaviour : Component
@@ -171,35 +144,26 @@ namespace UnityEngine
 
     public class Coroutine : YieldInstruction
     {
-        internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal object m_Waiting;
+        internal IEnumerator m_Routine;
         internal float m_WaitUntil;
-        internal bool m_Realtime, m_Done;
+        internal bool m_NextFrame, m_Done;
         internal MonoBehaviour m_Owner;
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
-    public class WaitForSecondsRealtime : YieldInstruction { internal float m_Seconds; public WaitForSecondsRealtime(float seconds) { m_Seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitUntil : YieldInstruction { internal Func<bool> m_Pred; public WaitUntil(Func<bool> p) { m_Pred = p; } }
-    public sealed class WaitWhile : YieldInstruction { internal Func<bool> m_Pred; public WaitWhile(Func<bool> p) { m_Pred = p; } }
 
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool m_Awoken, m_Started, m_On;
         [NonSerialized] internal List<Coroutine> m_Coroutines = new List<Coroutine>();
-        [NonSerialized] internal List<(string name, float at, float repeat)> m_Invokes = new List<(string, float, float)>();
+        [NonSerialized] internal List<(string name, float at)> m_Invokes = new List<(string, float)>();
 
-        public bool useGUILayout { get; set; }
+
         public static void print(object message) => Debug.Log(message);
 
-        public void Invoke(string methodName, float time) { m_Invokes.Add((methodName, Time.time + Math.Max(0, time), -1)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { m_Invokes.Add((methodName, Time.time + Math.Max(0, time), repeatRate)); }
+        public void Invoke(string methodName, float time) { m_Invokes.Add((methodName, Time.time + Math.Max(0, time))); }
         public void CancelInvoke() { m_Invokes.Clear(); }
-        public void CancelInvoke(string methodName) { m_Invokes.RemoveAll(i => i.name == methodName); }
-        public bool IsInvoking() => m_Invokes.Count > 0;
         public bool IsInvoking(string methodName) => m_Invokes.Any(i => i.name == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -207,15 +171,12 @@ namespace UnityEngine
             if (routine == null) return null;
             if (!gameObject.activeInHierarchy) throw new Exception("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
             var co = new Coroutine { m_Owner = this };
-            co.m_Stack.Push(routine);
+            co.m_Routine = routine;
             m_Coroutines.Add(co);
             Host.Advance(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Host.Send(this, methodName, Array.Empty<object>()));
         public void StopCoroutine(Coroutine co) { if (co == null) return; co.m_Done = true; m_Coroutines.Remove(co); }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_Coroutines.Where(c => c.m_Stack.Contains(routine)).ToList()) StopCoroutine(c); }
-        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines) c.m_Done = true; m_Coroutines.Clear(); }
     }
 
@@ -224,7 +185,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T));
     }
 
-    public sealed class Transform : Component, IEnumerable
+    public sealed class Transform : Component
     {
         [NonSerialized] internal Transform m_Parent;
         [NonSerialized] internal List<Transform> m_Children = new List<Transform>();
@@ -246,13 +207,7 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int i) => m_Children[i];
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
-        public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); } }
-        public void DetachChildren() { foreach (Transform c in m_Children.ToList()) c.SetParent(null); }
         public Transform Find(string n) => m_Children.FirstOrDefault(c => c.name == n);
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
-        public IEnumerator GetEnumerator() => m_Children.ToList().GetEnumerator();
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
@@ -270,8 +225,8 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 right => rotation * Vector3.right;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -279,12 +234,6 @@ namespace UnityEngine
             Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public void Translate(Vector3 d) { position += rotation * d; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(euler); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
         internal Component FindInChildren(Type t, bool includeInactive)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the engine's 2D physics: BoxCollider2D and CircleCollider2D (axis-aligned, rotation ignored),
-// Rigidbody2D moved by its velocity, queries by layer mask (GameObject.layer), and OnTriggerEnter2D/Exit2D when a
-// trigger collider starts or stops overlapping another (one of the two with a Rigidbody2D, as in the engine).
+// Rigidbody2D moved by its velocity, queries by layer mask (GameObject.layer), and OnTriggerEnter2D when a
+// trigger collider starts overlapping another (one of the two with a Rigidbody2D, as in the engine).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,32 +9,18 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        static readonly string[] s_Names = new string[32];
-        static LayerMask() { s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI"; }
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        /// <summary>Host: names a layer, as the project's tag manager would.</summary>
-        public static void SetLayerName(int layer, string name) { s_Names[layer] = name; }
-        public static int NameToLayer(string name) => Array.IndexOf(s_Names, name);
-        public static string LayerToName(int layer) => s_Names[layer] ?? "";
-        public static int GetMask(params string[] names) { int m = 0; foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
-
-    public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public Vector2 linearVelocity { get { return velocity; } set { velocity = value; } }
-        public float angularVelocity, gravityScale = 1, mass = 1, drag, rotation;
-        public bool simulated = true, freezeRotation;
-        public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
-        public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
+        public float gravityScale = 1;
         public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
-        public void MovePosition(Vector2 p) { position = p; }
-        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { if (bodyType == RigidbodyType2D.Dynamic) velocity += f / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1); }
+        /// <summary>A force over one fixed step, on a body of unit mass.</summary>
+        public void AddForce(Vector2 f) { velocity += f * Time.fixedDeltaTime; }
     }
 
     public abstract class Collider2D : Behaviour
@@ -42,11 +28,9 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-        public Bounds bounds { get { Vector2 h = HalfExtents; return new Bounds(Center, new Vector3(h.x * 2, h.y * 2, 0)); } }
         internal Vector2 Center { get { Vector3 s = transform.lossyScale; return (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y); } }
         internal abstract Vector2 HalfExtents { get; }
         internal virtual float Radius => -1;
-        public bool OverlapPoint(Vector2 p) => Physics2D.Overlaps(this, p, Vector2.zero, 0);
     }
 
     public class BoxCollider2D : Collider2D
@@ -62,26 +46,12 @@ namespace UnityEngine
         internal override Vector2 HalfExtents => new Vector2(Radius, Radius);
     }
 
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents => size / 2;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
-    }
-
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 centroid { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
@@ -90,14 +60,13 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
         public static Vector2 gravity = new Vector2(0, -9.81f);
-        public static bool queriesHitTriggers = true;
         static HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
 
-        internal static void Reset() { s_Touching.Clear(); gravity = new Vector2(0, -9.81f); queriesHitTriggers = true; }
+        internal static void Reset() { s_Touching.Clear(); gravity = new Vector2(0, -9.81f); }
 
         static IEnumerable<Collider2D> Colliders(int mask) =>
             Host.Objects.ToList().Where(g => g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
-                .SelectMany(g => g.m_Components.OfType<Collider2D>()).Where(c => c.enabled && (queriesHitTriggers || !c.isTrigger));
+                .SelectMany(g => g.m_Components.OfType<Collider2D>()).Where(c => c.enabled);
 
         // Shape overlap: a query box (half extents h) or circle (radius r > 0) at p, against a collider.
         internal static bool Overlaps(Collider2D c, Vector2 p, Vector2 h, float r)
@@ -122,9 +91,9 @@ namespace UnityEngine
         static bool Overlaps(Collider2D a, Collider2D b) => b.Radius >= 0 ? Overlaps(a, b.Center, Vector2.zero, b.Radius) : Overlaps(a, b.Center, b.HalfExtents, 0);
 
         // A swept shape (point, box half extents h or circle radius r) along dir, against a collider: the distance of first contact.
-        static bool Sweep(Collider2D c, Vector2 o, Vector2 dir, float maxDist, Vector2 h, float r, out float dist, out Vector2 normal)
+        static bool Sweep(Collider2D c, Vector2 o, Vector2 dir, float maxDist, Vector2 h, float r, out float dist)
         {
-            dist = 0; normal = -dir;
+            dist = 0;
             if (r > 0 ? Overlaps(c, o, Vector2.zero, r) : Overlaps(c, o, h, 0)) return true;
             Vector2 cc = c.Center;
             if (c.Radius >= 0 && (r > 0 || h == Vector2.zero))
@@ -138,23 +107,21 @@ namespace UnityEngine
                 dist = -b - (float)Math.Sqrt(disc);
                 if (dist < 0) dist = 0;
                 if (dist > maxDist) return false;
-                normal = (o + dir * dist - cc).normalized;
                 return true;
             }
             Vector2 e = (c.Radius >= 0 ? new Vector2(c.Radius, c.Radius) : c.HalfExtents) + (r > 0 ? new Vector2(r, r) : h);
-            float tmin = 0, tmax = maxDist; int axis = -1;
+            float tmin = 0, tmax = maxDist;
             for (int i = 0; i < 2; i++)
             {
                 float oi = o[i], di = dir[i], lo = cc[i] - e[i], hi = cc[i] + e[i];
                 if (Math.Abs(di) < 1e-9f) { if (oi < lo || oi > hi) return false; continue; }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
                 if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                if (t1 > tmin) { tmin = t1; axis = i; }
+                if (t1 > tmin) tmin = t1;
                 if (t2 < tmax) tmax = t2;
                 if (tmin > tmax) return false;
             }
             dist = tmin;
-            if (axis >= 0) { normal = Vector2.zero; Vector2 n = Vector2.zero; n[axis] = -Math.Sign(dir[axis]); normal = n; }
             return true;
         }
 
@@ -165,19 +132,17 @@ namespace UnityEngine
             if (float.IsInfinity(distance) || distance > 1e6f) distance = 1e6f;
             var hits = new List<RaycastHit2D>();
             foreach (Collider2D c in Colliders(mask))
-                if (Sweep(c, o, dir, distance, h, r, out float d, out Vector2 n))
-                    hits.Add(new RaycastHit2D { collider = c, distance = d, normal = n, centroid = o + dir * d, point = o + dir * d, fraction = distance > 0 ? d / distance : 0 });
+                if (Sweep(c, o, dir, distance, h, r, out float d))
+                    hits.Add(new RaycastHit2D { collider = c, distance = d, point = o + dir * d });
             return hits.OrderBy(x => x.distance).ToArray();
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, distance, layerMask, Vector2.zero, 0).FirstOrDefault();
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, distance, layerMask, Vector2.zero, 0);
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => Cast(start, end - start, (end - start).magnitude, layerMask, Vector2.zero, 0).FirstOrDefault();
         public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, distance, layerMask, size / 2, 0).FirstOrDefault();
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, distance, layerMask, Vector2.zero, radius).FirstOrDefault();
         public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, distance, layerMask, Vector2.zero, radius);
         public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).FirstOrDefault(c => Overlaps(c, point, size / 2, 0));
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).Where(c => Overlaps(c, point, size / 2, 0)).ToArray();
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).FirstOrDefault(c => Overlaps(c, point, Vector2.zero, radius));
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).Where(c => Overlaps(c, point, Vector2.zero, radius)).ToArray();
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => Colliders(layerMask).FirstOrDefault(c => Overlaps(c, point, Vector2.zero, 0));
@@ -189,8 +154,8 @@ namespace UnityEngine
             {
                 if (!g.activeInHierarchy) continue;
                 Rigidbody2D rb = g.GetComponent<Rigidbody2D>();
-                if (rb == null || !rb.simulated || rb.bodyType == RigidbodyType2D.Static) continue;
-                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.velocity += gravity * rb.gravityScale * dt;
+                if (rb == null) continue;
+                rb.velocity += gravity * rb.gravityScale * dt;
                 rb.position += rb.velocity * dt;
             }
             var all = Colliders(AllLayers).ToList();
@@ -204,7 +169,6 @@ namespace UnityEngine
                     if (Overlaps(a, b)) now.Add((a, b));
                 }
             foreach (var p in now) if (!s_Touching.Contains(p)) { Notify(p.Item1, p.Item2, "OnTriggerEnter2D"); Notify(p.Item2, p.Item1, "OnTriggerEnter2D"); }
-            foreach (var p in s_Touching) if (!now.Contains(p) && p.Item1 && p.Item2) { Notify(p.Item1, p.Item2, "OnTriggerExit2D"); Notify(p.Item2, p.Item1, "OnTriggerExit2D"); }
             s_Touching = now;
         }
 

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
@@ -45,9 +44,8 @@ namespace UnityEngine
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static readonly HashSet<string> s_Held = new HashSet<string>(), s_Down = new HashSet<string>(), s_Up = new HashSet<string>();
         static readonly HashSet<KeyCode> s_KeyHeld = new HashSet<KeyCode>(), s_KeyDown = new HashSet<KeyCode>(), s_KeyUp = new HashSet<KeyCode>();
-        public static Vector3 mousePosition { get; set; }
 
-        public static void ClearAll() { s_Axes.Clear(); s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_KeyHeld.Clear(); s_KeyDown.Clear(); s_KeyUp.Clear(); mousePosition = Vector3.zero; }
+        public static void ClearAll() { s_Axes.Clear(); s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_KeyHeld.Clear(); s_KeyDown.Clear(); s_KeyUp.Clear(); }
         internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); s_KeyDown.Clear(); s_KeyUp.Clear(); }
 
         public static void SetAxis(string name, float value) { s_Axes[name] = value; }
@@ -56,8 +54,6 @@ namespace UnityEngine
         public static void ReleaseButton(string name) { if (s_Held.Remove(name)) s_Up.Add(name); }
         public static void PressKey(KeyCode key) { if (s_KeyHeld.Add(key)) s_KeyDown.Add(key); }
         public static void ReleaseKey(KeyCode key) { if (s_KeyHeld.Remove(key)) s_KeyUp.Add(key); }
-        public static void PressMouseButton(int b) => PressKey(KeyCode.Mouse0 + b);
-        public static void ReleaseMouseButton(int b) => ReleaseKey(KeyCode.Mouse0 + b);
 
         public static float GetAxis(string name) => s_Axes.TryGetValue(name, out float v) ? v : 0;
         public static float GetAxisRaw(string name) => GetAxis(name);
@@ -67,11 +63,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) => s_KeyHeld.Contains(k);
         public static bool GetKeyDown(KeyCode k) => s_KeyDown.Contains(k);
         public static bool GetKeyUp(KeyCode k) => s_KeyUp.Contains(k);
-        public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static bool anyKeyDown => s_Down.Count > 0 || s_KeyDown.Count > 0;
-        public static bool anyKey => s_Held.Count > 0 || s_KeyHeld.Count > 0;
     }
 
     /// <summary>PlayerPrefs kept in memory for the run.</summary>
@@ -85,20 +78,16 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { s_Prefs[key] = value; }
         public static void SetString(string key, string value) { s_Prefs[key] = value; }
         public static bool HasKey(string key) => s_Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { s_Prefs.Remove(key); }
         public static void DeleteAll() { s_Prefs.Clear(); }
-        public static void Save() { }
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public struct Resolution { public int width, height; public override string ToString() => width + " x " + height; }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen { get { return fullScreenMode != FullScreenMode.Windowed; } set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; } }
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
         public static void SetResolution(int w, int h, bool full) { SetResolution(w, h, full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed); }
         internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
@@ -115,8 +104,6 @@ namespace UnityEngine
     {
         public static bool QuitRequested { get; private set; }
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static bool isEditor => false;
-        public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { QuitRequested = true; }
         public static void OpenURL(string url) { OpenedUrls.Add(url); }
         internal static void Reset() { QuitRequested = false; OpenedUrls.Clear(); Cursor.visible = true; Cursor.lockState = CursorLockMode.None; }
@@ -130,31 +117,21 @@ namespace UnityEngine
         internal static void Reset() { dspTime = 0; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
     public static class Debug
     {
         public static bool Quiet = false;
         public static readonly List<string> Logs = new List<string>();
         static void Write(string kind, object m) { string s = kind + (m?.ToString() ?? "Null"); Logs.Add(s); if (Logs.Count > 2000) Logs.RemoveAt(0); if (!Quiet) Console.WriteLine(s); }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogException(Exception e) => Write("Exception: ", e);
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
         public static void DrawRay(Vector3 a, Vector3 dir, Color c = default, float d = 0) { }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawWireCube(Vector3 c, Vector3 s) { }
-        public static void DrawCube(Vector3 c, Vector3 s) { }
-        public static void DrawWireSphere(Vector3 c, float r) { }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
     }
 }
 
@@ -164,7 +141,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool IsValid() => true;
     }
 
     /// <summary>Scene loading is recorded: the active scene's name changes, the objects stay (the host builds scenes).</summary>
@@ -175,26 +151,16 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => s_Active;
         public static void LoadScene(string name) { s_Active = new Scene { name = name, buildIndex = -1 }; Loaded.Add(name); Time.LevelLoaded(); }
         public static void LoadScene(int index) { s_Active = new Scene { name = "#" + index, buildIndex = index }; Loaded.Add(s_Active.name); Time.LevelLoaded(); }
-        public static AsyncOperation LoadSceneAsync(string name) { var op = new AsyncOperation(); op.m_Load = () => LoadScene(name); op.Complete(); return op; }
-        public static AsyncOperation LoadSceneAsync(int index) { var op = new AsyncOperation(); op.m_Load = () => LoadScene(index); op.Complete(); return op; }
+        public static AsyncOperation LoadSceneAsync(string name) { LoadScene(name); return new AsyncOperation { progress = 1 }; }
         internal static void Reset(string name) { s_Active = new Scene { name = name, buildIndex = 0 }; Loaded.Clear(); }
     }
 }
 
 namespace UnityEngine
 {
+    /// <summary>The load runs at once: progress 1.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        internal Action m_Load;
-        bool m_Allow = true, m_Loaded;
-        public float progress { get; private set; }
-        public bool isDone { get; private set; }
-        public bool allowSceneActivation { get { return m_Allow; } set { m_Allow = value; Complete(); } }
-        internal void Complete()
-        {
-            progress = 0.9f;
-            if (!m_Allow || m_Loaded) return;
-            m_Loaded = true; m_Load?.Invoke(); progress = 1; isDone = true;
-        }
+        public float progress { get; internal set; }
     }
 }
