@@ -35,12 +35,15 @@ public class Upgrade : MonoBehaviour {
 			// items twice.
 			if (u != this) {
 				u.DropDrops();
+				u.gameObject.SetActive(false);
 				Destroy(u.gameObject);
 			}
 		}
 
 		GameManager.instance.UpgradeCollected(_type);
 		SFX.instance.PlayEffect(SFX.SFXTypes.SmallEnemyDeath);
+		// Switched off at once, so that neither it nor a sibling is collected again before the end of the frame.
+		gameObject.SetActive(false);
 		Destroy(gameObject);
 	}
 

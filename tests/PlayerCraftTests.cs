@@ -315,26 +315,28 @@ public class PlayerCraftTests : SceneTest
     public void J06_Upgrades()
     {
         Play();
+        Func<int> applied = () => a.Popup.GetComponent<Animator>().Triggers.Count(t => t == "TriggerLong");
+        UnityEngine.Object.Instantiate(a.UpgradePrefabs[0], new Vector3(3.5f, 0), Quaternion.identity);   // FireRate
+        Host.Step();
+        Dash(1, 0);   // collects it on the way and lands within its reach
+        Host.Step();
+        Assert.Equal(1, applied());
+        Assert.Equal("Fire Rate\n4.35", PopupText);
+
         GameObject drop = Host.NewPrefab("Drop");
         foreach (GameObject u in a.UpgradePrefabs) Host.Set(u.GetComponent<Upgrade>(), "_drops", new[] { drop });
-        EnemyHealth boss = Enemy(2, 0, a.BossPrefab);
+        EnemyHealth boss = Enemy(2, 3, a.BossPrefab);
         Host.Step();
         boss.ChangeHealth(-12, Vector2.down);
         Host.Step();
         Upgrade[] group = UnityEngine.Object.FindObjectsOfType<Upgrade>();
         Assert.Equal(2, group.Length);
-        Assert.All(group, u => Assert.Equal(new Vector3(2, -0.25f), u.transform.position));
-        var texts = group.Select(u => Host.Get<UpgradeType>(u, "_type")).ToDictionary(t => t, t => t switch
-        {
-            UpgradeType.FireRate => "Fire Rate\n4.35",
-            UpgradeType.DashDistance => "Dash Distance\n5.00",
-            _ => "Bullet Chance\n1.25"
-        });
+        Assert.All(group, u => Assert.Equal(new Vector3(2, 2.75f), u.transform.position));
 
-        Dash(1, 0);   // through the drop point: one of the group is collected
+        a.Player.transform.position = new Vector3(2, 2.5f);   // flown onto the group: one of it is collected
         Host.Step();
-        Assert.Contains(PopupText, texts.Values);
-        Assert.Contains("TriggerLong", a.Popup.GetComponent<Animator>().Triggers);
+        Host.Step();
+        Assert.Equal(2, applied());
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<Upgrade>());
         Assert.Equal(2, Host.AllObjects.Count(g => g.name == "Drop(Clone)"));
     }
