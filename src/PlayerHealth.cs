@@ -239,6 +239,13 @@ public class PlayerHealth : Health
     public void EndLevel()
     {
         m_LevelEnded = true;
+        // A story level is failed: its stats go to the stat scene, which retries it.
+        if (PublicVars.instance.StoryLevel)
+        {
+            LevelManager.instance.SendLevelStats(PublicVars.instance.Score.Score, PublicVars.instance.Score.LevelTime, false);
+            LevelManager.instance.LoadStatScene(4f, false);
+            return;
+        }
         LeaderboardUI.instance.UploadScore(PublicVars.instance.Score.Score);
         GameManager.instance.TurnOffMiniHUD();
         PublicVars.instance.EnemiesKilledDisplay.StartDisplay();

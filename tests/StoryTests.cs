@@ -65,6 +65,7 @@ public class StoryTests : SceneTest
         var health = player.gameObject.AddComponent<PlayerHealth>();
         Host.Set(health, "m_TrailRenderer", player.gameObject.AddComponent<TrailRenderer>());
         Host.Set(health, "m_SpriteRenderer", player.gameObject.AddComponent<SpriteRenderer>());
+        Host.Set(health, "m_Anim", player.gameObject.AddComponent<Animator>());
         Host.Set(health, "m_BleedParticles", Make("Bleed", default, player).AddComponent<ParticleSystem>());
         Host.Set(health, "m_BleedTimeText", Add<Text>("BleedTime"));
         Host.Set(health, "m_BleedPopup", Make("BleedPopup"));
@@ -176,6 +177,38 @@ public class StoryTests : SceneTest
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
     }
 
+    static (StatScene stats, GameObject icon) Stats()
+    {
+        GameObject icon = Make("Icon");
+        var stats = Add<StatScene>("StatScene");
+        foreach (string f in new[] { "m_TitleText", "m_ScoreText", "m_TimeText", "m_SceneNumberText" }) Host.Set(stats, f, Add<Text>(f));
+        Host.Set(stats, "m_CompletedIcon", icon);
+        Host.Set(stats, "m_CompletedString", "LEVEL COMPLETE");
+        Host.Set(stats, "m_FailedString", "LEVEL FAILED");
+        return (stats, icon);
+    }
+
+    [Fact]
+    public void J31_DeathInStoryLevelFailsItAndStatSceneRetries()
+    {
+        ScoreManager score = Level(out _);
+        Host.Run(1);
+        PublicVars.instance.PlayerHealth.Die();
+        Host.Run(2.1f);   // the slow motion, two unscaled seconds
+        Assert.False(LevelManager.instance.CurrentLevel.Completed);
+        Assert.Equal(score.LevelTime, LevelManager.instance.CurrentLevel.Time);
+        Host.Run(4.1f);
+        Assert.Equal("Stats", SceneManager.GetActiveScene().name);
+
+        var (stats, icon) = Stats();
+        Host.Step();
+        Assert.Equal("LEVEL FAILED", Host.Get<Text>(stats, "m_TitleText").text);
+        Assert.False(icon.activeSelf);
+        Press("Positive");
+        Host.Step();
+        Assert.Equal("Level1", SceneManager.GetActiveScene().name);
+    }
+
     [Theory]
     [InlineData(true, 0, "LEVEL COMPLETE", "Cut2")]
     [InlineData(false, 0, "LEVEL FAILED", "Level1")]          // a failed level is retried
@@ -185,12 +218,7 @@ public class StoryTests : SceneTest
         var levels = Levels();
         levels.m_LevelIndex = level;
         levels.SendLevelStats(1234, 75.5f, completed);
-        GameObject icon = Make("Icon");
-        var stats = Add<StatScene>("StatScene");
-        foreach (string f in new[] { "m_TitleText", "m_ScoreText", "m_TimeText", "m_SceneNumberText" }) Host.Set(stats, f, Add<Text>(f));
-        Host.Set(stats, "m_CompletedIcon", icon);
-        Host.Set(stats, "m_CompletedString", "LEVEL COMPLETE");
-        Host.Set(stats, "m_FailedString", "LEVEL FAILED");
+        var (stats, icon) = Stats();
 
         Host.Step();
         Assert.Equal(new[] { title, "1234", "01:15:50", "Demo Level " + (level + 1) },
