@@ -51,6 +51,7 @@ public class AStarGrid : MonoBehaviour {
     }
 
     public void CreateGrid(Vector2Int size, Vector3 position) {
+        m_GridSize = size;
         m_GridSizeX = Mathf.RoundToInt(size.x / m_NodeDiameter);
         m_GridSizeY = Mathf.RoundToInt(size.y / m_NodeDiameter);
 

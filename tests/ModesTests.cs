@@ -393,6 +393,11 @@ public class ModesTests : SceneTest
         GameObject player = BuildWorld();
         CameraFollow cf = BuildCamera(player);
         SceneTrigger st = BuildTrigger(new Vector3(40, 0), new Vector2Int(1, 0), Zone.Mechanical);
+        AStarGrid grid = AStarGrid.instance;
+        Host.Set(grid, "m_WallMask", (LayerMask)(1 << 8));
+        GameObject indicator = Make("Indicator");
+        Host.Set(grid, "indicator", indicator);
+        Make("Wall", new Vector3(34.5f, 3)).AddComponent<BoxCollider2D>().gameObject.layer = 8;
         Host.Steps(2);
         Assert.False(st.transform.Find("Contents").gameObject.activeSelf);
 
@@ -400,9 +405,13 @@ public class ModesTests : SceneTest
         Host.Step();
         Assert.Contains("Mechanical", GameManager.instance.VisitedZones.data);
         Assert.Equal(new[] { 30f, 30f, 0f, 0f }, new[] { "minX", "maxX", "minY", "maxY" }.Select(f => Host.Get<float>(cf, f)));
-        AStarGrid grid = AStarGrid.instance;
         Assert.Equal(new Vector2(15, -8.5f), Host.Get<Vector2>(grid, "m_GridSnappedPosition"));
         Assert.Equal(30, Host.Get<int>(grid, "m_GridSizeX"));
+        Assert.Equal(new Vector3(25.5f, -1), grid.NodeFromWorldPosistion(new Vector3(25.5f, -1)).Position);   // a room point: its own node
+        Node beside = grid.NodeFromWorldPosistion(new Vector3(34.5f, 3));   // the wall's node: a free neighbour instead
+        Assert.Equal(new Vector3(34.5f, 3), indicator.transform.position);
+        Assert.False(beside.IsWall);
+        Assert.Equal(1, (beside.Position - new Vector3(34.5f, 3)).magnitude, 3);
         Assert.True(Spawned(st).activeInHierarchy);
         Assert.Same(st.transform, Spawned(st).transform.parent);
         Assert.Same(st, Host.Get<SceneTrigger>(GameManager.instance, "_sceneTrigger"));
