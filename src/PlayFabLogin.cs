@@ -31,6 +31,7 @@ public class PlayFabLogin : MonoBehaviour
     private void OnLoginSuccess(LoginResult result)
     {
         PlayFabManager.instance.LoggedIn = true;
+        PlayFabManager.instance.LoadLeaderboards();
         // The ID and PlayFabId are stored only when the account is new.
         if (result.NewlyCreated)
         {

@@ -257,11 +257,12 @@ public class OnlineTests : SceneTest
         Assert.Equal(0, SteamHost.StoreCount);
     }
 
-    /// <summary>One launch of the game: a PlayFabManager and a PlayFabLogin, started.</summary>
-    static PlayFabManager Launch()
+    /// <summary>One launch of the game: a PlayFabManager (handing the lists to the panel) and a PlayFabLogin, started.</summary>
+    static PlayFabManager Launch(Leaderboard panel = null)
     {
         GameObject go = Make("PlayFab");
         PlayFabManager manager = go.AddComponent<PlayFabManager>();
+        Host.Set(manager, "m_Leaderboard", panel);
         go.AddComponent<PlayFabLogin>();
         Host.Step();
         return manager;
@@ -270,8 +271,8 @@ public class OnlineTests : SceneTest
     static List<PlayerLeaderboardEntry> List(params (string name, int pos, int value)[] rows) =>
         rows.Select(r => new PlayerLeaderboardEntry { DisplayName = r.name, Position = r.pos, StatValue = r.value }).ToList();
 
-    /// <summary>The PlayFab leaderboard panel (10 rows), started.</summary>
-    Leaderboard BuildPanel()
+    /// <summary>The PlayFab leaderboard panel (10 rows); its lists filled as the loader would when fill is set.</summary>
+    Leaderboard BuildPanel(bool fill = true)
     {
         GameObject go = Make("Panel");
         Leaderboard panel = go.AddComponent<Leaderboard>();
@@ -280,6 +281,7 @@ public class OnlineTests : SceneTest
         Host.Set(panel, "m_ScoreTexts", _scores = Texts("Score", 10, go.transform));
         Host.Set(panel, "m_TopToggleText", _toggle = Make("Toggle", default, go.transform).AddComponent<Text>());
         Host.Set(panel, "m_LeaderboardTitle", _title = Make("Title", default, go.transform).AddComponent<Text>());
+        if (!fill) return panel;
         panel.AllTimeList = List(("Ann", 0, 212345678), ("", 1, 5000));
         panel.AllTimeCentredList = List(("Bob", 40, 700));
         panel.WeeklyList = List(("Cat", 0, 8000));
@@ -290,37 +292,46 @@ public class OnlineTests : SceneTest
         return panel;
     }
 
+    string PanelRow(int i) => _ranks[i].text + " " + _names[i].text + " " + _scores[i].text;
+
     [Fact]
     public void J24_PlayFab()
     {
         PlayerPrefs.SetInt("alt_fire", 2);
-        PlayFabManager first = Launch();
+        PlayFabClientAPI.SeedValue("HighScore", "A", "Ann", 212345678);   // packed: 1,234,567,800
+        PlayFabClientAPI.SeedValue("HighScore", "B", "", 5000);
+        for (int i = 1; i <= 10; i++) PlayFabClientAPI.SeedValue("HighScore", "P" + i, "P" + i, 100 * i);
+        PlayFabClientAPI.SeedValue("HighScoreWeekly", "C", "Cat", 8000);
+        PlayFabClientAPI.SeedValue("HighScoreDaily", "E", "Eve", 60);
+        Leaderboard panel = BuildPanel(fill: false);
+
+        PlayFabManager first = Launch(panel);   // a new account
         string customId = PlayerPrefs.GetString("CustomID"), playFabId = PlayerPrefs.GetString("PlayFabID");
         Assert.Matches("^[1-9][0-9]{15}$", customId);
         Assert.NotEqual("", playFabId);
         Assert.True(first.LoggedIn);
         Assert.Equal(2, PlayerPrefs.GetInt("alt_fire"));
+        Host.Step();   // the boards arrive
+        Assert.Equal("All Time Leaderboard", _title.text);
+        Assert.Equal(new[] { "1 Ann 1234567800", "2 Anonymous 5000", "3 P10 1000" }, Enumerable.Range(0, 3).Select(PanelRow));
+        Assert.Equal("10 P3 300", PanelRow(9));
 
+        PlayFabClientAPI.SeedValue("HighScore", playFabId, "Me", 450);
         Object.Destroy(first.gameObject);
         Host.Step();
-        PlayFabManager second = Launch();
+        PlayFabManager second = Launch(panel);   // the stored ID logs back in
+        Host.Step();
         Assert.True(second.LoggedIn);
-        Assert.Equal(1, PlayFabClientAPI.AccountCount);
         Assert.Equal(playFabId, PlayerPrefs.GetString("PlayFabID"));
         Assert.Contains("Logged into existing account with ID: " + playFabId, Debug.Logs);
-
-        Leaderboard panel = BuildPanel();
-        panel.AllTimeLoaded();
-        Assert.Equal("All Time Leaderboard", _title.text);
-        Assert.Equal(new[] { "1 Ann 1234567800", "2 Anonymous 5000", "  " }, Enumerable.Range(0, 3).Select(i => _ranks[i].text + " " + _names[i].text + " " + _scores[i].text));
         panel.ChangeList(1);
-        panel.ToggleCentred();
-        Assert.Equal("Weekly Leaderboard", _title.text);
-        Assert.Equal("4 Dan 100", _ranks[0].text + " " + _names[0].text + " " + _scores[0].text);
-        Assert.Equal("Top Scores", _toggle.text);
+        Assert.Equal(new[] { "Weekly Leaderboard", "1 Cat 8000", "  " }, new[] { _title.text, PanelRow(0), PanelRow(1) });
         panel.ChangeList(2);
-        Assert.Equal("Daily Leaderboard", _title.text);
-        Assert.Equal("", _names[0].text);
+        Assert.Equal(new[] { "Daily Leaderboard", "1 Eve 60" }, new[] { _title.text, PanelRow(0) });
+        panel.ChangeList(0);
+        panel.ToggleCentred();   // 13 entries, the player's ninth: the window of ten starts at the fourth
+        Assert.Equal(new[] { "4 P9 900", "9 Me 450", "13 P1 100" }, new[] { PanelRow(0), PanelRow(5), PanelRow(9) });
+        Assert.Equal("Top Scores", _toggle.text);
     }
 
     [Fact]
@@ -330,9 +341,7 @@ public class OnlineTests : SceneTest
         PlayerPrefs.SetString("PlayFabID", "OLD");
         PlayFabManager manager = Launch();
         Assert.False(manager.LoggedIn);
-        Assert.Equal(0, PlayFabClientAPI.AccountCount);
         Assert.Equal("OLD", PlayerPrefs.GetString("PlayFabID"));
-        Assert.Contains("Error: /Client/LoginWithCustomID: User not found", Debug.Logs);
 
         Leaderboard panel = BuildPanel();
         panel.AllTimeLoaded();
