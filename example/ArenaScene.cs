@@ -40,7 +40,7 @@ public class Arena
     public ScoreManager ScoreManager;
     public ScorePopup Popup;
     public ProjectilePool ProjectilePool;
-    public BulletSeqPreloader BulletSeqPreloader;   // null until src/Data/BulletSeqs holds every sequence
+    public BulletSeqPreloader BulletSeqPreloader;
     public EndlessWave EndlessWave;
     public AStarGrid Grid;
     public FlowField FlowField;
@@ -424,9 +424,9 @@ public static class ArenaScene
 
         GameObject board = Obj("Leaderboard");
         a.LeaderboardObject = Obj("LeaderboardPanel", board.transform, active: false);
-        a.LeaderboardRanks = Enumerable.Range(0, 5).Select(i => UIText("Rank " + i, a.LeaderboardObject, "")).ToArray();
-        a.LeaderboardScores = Enumerable.Range(0, 5).Select(i => UIText("Score " + i, a.LeaderboardObject, "")).ToArray();
-        a.LeaderboardNames = Enumerable.Range(0, 5).Select(i => UIText("Name " + i, a.LeaderboardObject, "")).ToArray();
+        a.LeaderboardRanks = Enumerable.Range(0, 10).Select(i => UIText("Rank " + i, a.LeaderboardObject, "")).ToArray();
+        a.LeaderboardScores = Enumerable.Range(0, 10).Select(i => UIText("Score " + i, a.LeaderboardObject, "")).ToArray();
+        a.LeaderboardNames = Enumerable.Range(0, 10).Select(i => UIText("Name " + i, a.LeaderboardObject, "")).ToArray();
         a.LeaderboardTitle = UIText("Title", a.LeaderboardObject, "");
         a.LeaderboardInstructions = UIText("Instructions", a.LeaderboardObject, "");
         a.LeaderboardManager = board.AddComponent<LeaderboardManager>();
@@ -515,12 +515,11 @@ public static class ArenaScene
         return s;
     }
 
-    /// <summary>The bullet patterns from src/Data/BulletSeqs/&lt;Name&gt;.json, when all are shipped; otherwise none.</summary>
+    /// <summary>The bullet patterns from src/Data/BulletSeqs/&lt;Name&gt;.json.</summary>
     static BulletSeqPreloader Preloader()
     {
         string dir = Path.Combine(AppContext.BaseDirectory, "Data", "BulletSeqs");
         string[] names = Enum.GetNames(typeof(BulletSeqPreloader.BulletSeqs));
-        if (!names.All(n => File.Exists(Path.Combine(dir, n + ".json")))) return null;
         BulletSeqPreloader pre = Obj("BulletSeqPreloader").AddComponent<BulletSeqPreloader>();
         foreach (string n in names) pre.With("m_" + n + "File", new TextAsset(File.ReadAllText(Path.Combine(dir, n + ".json"))));
         return pre;

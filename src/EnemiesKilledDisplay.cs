@@ -21,9 +21,7 @@ public class EnemiesKilledDisplay : MonoBehaviour
             icon.sprite = enemy.Sprite;
         }
 
-        Sprite killer = PublicVars.instance.m_KillerEnemySprite;
-        m_KillerImage.sprite = killer;
-        m_KillerImage.enabled = killer != null;
+        m_KillerImage.sprite = PublicVars.instance.m_KillerEnemySprite;
 
         LeaderboardUI.instance.RequestLeaderboard();
     }

@@ -20,7 +20,7 @@ public class FillMapWithProps : MonoBehaviour
     {
         foreach (GameObject prop in m_Placed)
         {
-            if (prop) Destroy(prop);
+            Destroy(prop);
         }
         m_Placed.Clear();
 

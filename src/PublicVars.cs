@@ -19,12 +19,12 @@ public class PublicVars : MonoBehaviour
     public EnemiesKilledDisplay EnemiesKilledDisplay;
     public bool StoryLevel;
 
-    [System.NonSerialized] public LevelPiece CurrentLevel;
-    [System.NonSerialized] public List<Projectile> CurrentlyActivePlayerProjectiles = new List<Projectile>();
-    [System.NonSerialized] public bool PlayerDead;
-    [System.NonSerialized] public List<DeadEnemy> m_KilledEnemies = new List<DeadEnemy>();
-    [System.NonSerialized] public Sprite m_KillerEnemySprite;
-    [System.NonSerialized] public bool GridRemakeQueued;
+    public LevelPiece CurrentLevel;
+    public List<Projectile> CurrentlyActivePlayerProjectiles = new List<Projectile>();
+    public bool PlayerDead;
+    public List<DeadEnemy> m_KilledEnemies = new List<DeadEnemy>();
+    public Sprite m_KillerEnemySprite;
+    public bool GridRemakeQueued;
 
     private IWaveManager m_WaveManager;
     private bool m_GridRemakeDue;
@@ -75,23 +75,12 @@ public class PublicVars : MonoBehaviour
         if (m_GridRemakeDue)
         {
             m_GridRemakeDue = false;
-            if (AStarGrid.instance)
-            {
-                AStarGrid.instance.RemakeGrid();
-            }
+            AStarGrid.instance.RemakeGrid();
         }
         if (GridRemakeQueued)
         {
             GridRemakeQueued = false;
             m_GridRemakeDue = true;
-        }
-    }
-
-    private void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
         }
     }
 }

@@ -59,7 +59,6 @@ namespace Steamworks
         APIDispatchDelegate m_Func;
 
         public CallResult(APIDispatchDelegate func = null) { m_Func = func; }
-        public static CallResult<T> Create(APIDispatchDelegate func = null) => new CallResult<T>(func);
 
         public void Set(SteamAPICall_t call, APIDispatchDelegate func = null)
         {
@@ -233,7 +232,6 @@ namespace Steamworks
         public static int GetStat(string name) => s_stats.TryGetValue(name, out var v) ? v : 0;
         public static bool IsAchieved(string name) => s_achievements.Contains(name);
         /// <summary>Results and broadcasts queued for the next SteamAPI.RunCallbacks.</summary>
-        public static int PendingCount => s_queue.Count;
 
         internal static LeaderBoard Board(string name)
         {

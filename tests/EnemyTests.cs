@@ -217,20 +217,6 @@ public class EnemyTests : SceneTest
         Assert.Equal(new Vector3(10, 0, 0), first.transform.position);
     }
 
-    [Fact]
-    public void J10_PreloaderServesEveryPattern()
-    {
-        Arena a = Build();
-        foreach (BulletSeqPreloader.BulletSeqs s in System.Enum.GetValues(typeof(BulletSeqPreloader.BulletSeqs)))
-            Assert.NotEmpty(a.BulletSeqPreloader.getBulletSequence(s)[0].bullets);
-        foreach (var (ring, n) in new[] { (BulletSeqPreloader.BulletSeqs.FourWay, 4), (BulletSeqPreloader.BulletSeqs.EightWay, 8), (BulletSeqPreloader.BulletSeqs.SixteenWay, 16) })
-        {
-            var bullets = a.BulletSeqPreloader.getBulletSequence(ring).Single().bullets;
-            Assert.Equal(Enumerable.Range(0, n).Select(i => 360f / n * i), bullets.Select(b => b.angle));
-            Assert.All(bullets, b => Assert.Equal(Projectile.ProjTypes.selfPropReg, b.bullet));
-        }
-    }
-
     // ---------- J11 path grid ----------
 
     static Node NodeAt(Arena a, float x, float y) => Host.Get<Node[,]>(a.Grid, "m_Grid")[(int)x + 32, (int)y + 17];

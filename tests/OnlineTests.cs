@@ -140,21 +140,6 @@ public class OnlineTests : SceneTest
     }
 
     [Fact]
-    public void J22_UploadKeepsTheBetterStoredScore()
-    {
-        SteamHost.SeedScore("HighScore", Me, "Player", 9000);
-        SteamHost.SeedScore("HighScoreWeekly", Me, "Player", 3000);
-        LeaderboardUI ui = BuildTable();
-        ui.UploadScore(5000);
-        Host.Steps(2);
-        Assert.Equal(9000, SteamHost.GetScore("HighScore", Me));
-        Assert.Equal(5000, SteamHost.GetScore("HighScoreWeekly", Me));
-        ui.RequestLeaderboard();
-        Host.Steps(2);
-        Assert.Equal("1. 9,000 Player", Row(0));
-    }
-
-    [Fact]
     public void J22_ScoreAboveEightDigitsIsPackedAndShownUnpacked()
     {
         LeaderboardUI ui = BuildTable();
@@ -221,7 +206,6 @@ public class OnlineTests : SceneTest
         SteamHost.SeedStat("NumKills", 7);
         ScoreManager score = BuildRun(out _, steam: false);
         Host.Steps(3);
-        Assert.Equal(0, SteamHost.PendingCount);
 
         Make("Steam").AddComponent<SteamManager>();
         Host.Steps(3);

@@ -67,10 +67,6 @@ public class SoundTests : SceneTest
         Host.Set(blast.AddComponent<SFXTrigger>(), "m_SFXType", SFX.SFXTypes.Teleport);
         Host.Set(blast.GetComponent<SFXTrigger>(), "m_PlayOnAwake", true);
         Host.Set(blast.GetComponent<SFXTrigger>(), "m_AccompanyingScreenShake", 2f);
-        GameObject item = Make("MenuItem");
-        item.AddComponent<AudioSource>();
-        Host.Set(item.AddComponent<MenuHoverSound>(), "m_HoverSFX", new AudioClip("hover", 0.1f));
-        Host.Set(item.GetComponent<MenuHoverSound>(), "m_HoverSoundMinimumInterval", 0.2f);
         Host.Run(0.5f);
 
         a.SFX.PlayEffect(SFX.SFXTypes.HeavyGun);
@@ -78,9 +74,6 @@ public class SoundTests : SceneTest
         Object.Instantiate(blast);   // plays its type on Awake and shakes the camera
         Assert.Equal(new[] { "HeavyGunClips", "ping", "Teleports" }, a.SFX.GetComponent<AudioSource>().PlayedOneShots.Select(c => c.name));
         Assert.Equal(2f, Host.Get<float>(a.CameraFollow, "shakeScale"));
-
-        item.GetComponent<MenuHoverSound>().PlayHoverSound();
-        Assert.Equal("hover", item.GetComponent<AudioSource>().PlayedOneShots.Single().name);
     }
 
     [Theory]

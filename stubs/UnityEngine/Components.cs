@@ -78,15 +78,15 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, time;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1, pitch = 1;
+        public bool loop, mute;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         [NonSerialized] public readonly List<AudioClip> PlayedOneShots = new List<AudioClip>();
         [NonSerialized] public readonly List<(AudioClip clip, double at)> Scheduled = new List<(AudioClip, double)>();
         [NonSerialized] public int PlayCount;
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] double m_StartedAt;
-        public bool isPlaying => !m_Paused && (m_Playing && (loop || clip == null || AudioSettings.dspTime - m_StartedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch))) || PlayedOneShots.Count > 0 && false);
+        public bool isPlaying => !m_Paused && (m_Playing && (loop || clip == null || AudioSettings.dspTime - m_StartedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch))));
         public void Play() { m_Playing = true; m_Paused = false; m_StartedAt = AudioSettings.dspTime; PlayCount++; }
         public void PlayOneShot(AudioClip c) { PlayedOneShots.Add(c); }
         public void PlayOneShot(AudioClip c, float volumeScale) { PlayedOneShots.Add(c); }
@@ -137,7 +137,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
+    public class AudioMixerGroup : Object { }
 
     /// <summary>Stores its exposed floats.</summary>
     public class AudioMixer : Object
@@ -167,7 +167,6 @@ namespace UnityEngine.Tilemaps
     public class Tilemap : Behaviour
     {
         [NonSerialized] readonly Dictionary<Vector3Int, TileBase> m_Cells = new Dictionary<Vector3Int, TileBase>();
-        public Color color = Color.white;
         public Vector3 cellSize = Vector3.one;
         public int CellCount => m_Cells.Count;
         public IEnumerable<Vector3Int> UsedCells => m_Cells.Keys;

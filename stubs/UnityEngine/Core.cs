@@ -13,7 +13,6 @@ namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type u) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
@@ -76,7 +75,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool register)
         {
@@ -194,7 +192,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_LocalScale = Vector3.one;
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position; Quaternion rot = rotation;

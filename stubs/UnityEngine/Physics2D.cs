@@ -26,9 +26,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-        internal Vector2 Center { get { Vector3 s = transform.lossyScale; return (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y); } }
+        internal Vector2 Center => transform.position;
         internal abstract Vector2 HalfExtents { get; }
         internal virtual float Radius => -1;
     }

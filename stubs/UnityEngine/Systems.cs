@@ -16,13 +16,11 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = 0; frameCount = 0; timeScale = 1; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = 0; timeScale = 1; }
         internal static void Advance(float dt)
         {
-            frameCount++;
             unscaledDeltaTime = dt; unscaledTime += dt;
             deltaTime = dt * timeScale; time += deltaTime; timeSinceLevelLoad += deltaTime;
         }
@@ -121,7 +119,7 @@ namespace UnityEngine
     {
         public static bool Quiet = false;
         public static readonly List<string> Logs = new List<string>();
-        static void Write(string kind, object m) { string s = kind + (m?.ToString() ?? "Null"); Logs.Add(s); if (Logs.Count > 2000) Logs.RemoveAt(0); if (!Quiet) Console.WriteLine(s); }
+        static void Write(string kind, object m) { string s = kind + (m?.ToString() ?? "Null"); Logs.Add(s); if (!Quiet) Console.WriteLine(s); }
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
