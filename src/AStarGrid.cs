@@ -57,13 +57,12 @@ public class AStarGrid : MonoBehaviour {
 
         // Bottom left
         m_GridSnappedPosition = (Vector3)new Vector3(Mathf.Round(position.x), Mathf.Round(position.y)) - new Vector3(size.x / 2f, size.y / 2f);
-        // The array is sized in units, not node counts, so it only matches the sizes computed
-        // above when the diameter is 1.
-        m_Grid = new Node[size.x, size.y];
+        // The array is sized in node counts, so a diameter other than 1 still covers the whole size.
+        m_Grid = new Node[m_GridSizeX, m_GridSizeY];
 
         // How many whole blocks can we make the array
-        for (int y = 0; y < size.y; y++) {
-            for (int x = 0; x < size.x; x++) {
+        for (int y = 0; y < m_GridSizeY; y++) {
+            for (int x = 0; x < m_GridSizeX; x++) {
                 Vector3 nodePosition = (Vector3)m_GridSnappedPosition + new Vector3(x * (m_NodeDiameter) + m_NodeRadius, y * (m_NodeDiameter) + m_NodeRadius);
                 bool isCell = false;
                 // The probe is a quarter of the node's width, so only walls near the node's centre

@@ -222,13 +222,14 @@ public class EnemyHealth : Health
 
             if (m_HealthBar)
             {
-                Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, .05f);
+                Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, 5);
 
                 if (cols.Length > 0)
                 {
                     foreach (Collider2D col in cols)
                     {
-                        if(col.gameObject != gameObject && col.gameObject.GetComponent<Health>())
+                        if(col.gameObject != gameObject && col.gameObject.GetComponent<Health>()
+                            && col.transform.parent != PublicVars.instance.Player)
                         {
                             col.gameObject.GetComponent<Health>().ChangeHealth(-1000, col.transform.position - transform.position);
                         }

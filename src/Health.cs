@@ -51,7 +51,7 @@ public class Health : MonoBehaviour
         if (m_CurrentHealth > m_MaxHealth)
             m_CurrentHealth = m_MaxHealth;
 
-        if (m_CurrentHealth <= 0)
+        if (m_CurrentHealth <= 0 && m_CurrentHealth - difference > 0)
         {
             Die(damageDirection, 1);
         }
@@ -71,7 +71,7 @@ public class Health : MonoBehaviour
         if (m_CurrentHealth > m_MaxHealth)
             m_CurrentHealth = m_MaxHealth;
 
-        if (m_CurrentHealth <= 0)
+        if (m_CurrentHealth <= 0 && m_CurrentHealth - difference > 0)
         {
             Die(damageDirection, multiplier);
         }
@@ -86,7 +86,7 @@ public class Health : MonoBehaviour
 
         if (m_CurrentHealth > m_MaxHealth)
             m_CurrentHealth = m_MaxHealth;
-        if (m_CurrentHealth <= 0)
+        if (m_CurrentHealth <= 0 && m_CurrentHealth - difference > 0)
         {
             Die(damageDirection, multiplier);
         }

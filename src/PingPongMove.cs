@@ -41,14 +41,14 @@ public class PingPongMove : MonoBehaviour
         {
             // True when the horizontal motion is heading toward the player; that component is then
             // reversed too, so a vertical bounce also turns it away from the player.
-            bool towardsPlayer = (_transform.position.x - _player.transform.position.x < 0) == (_direction.x < 0);
+            bool towardsPlayer = (_transform.position.x - _player.transform.position.x < 0) != (_direction.x < 0);
 
             _direction = new Vector2(_direction.x * (towardsPlayer == true ? -1 : 1), -_direction.y);
         }
 
         if (Physics2D.OverlapPoint(_left.position, _wallLayers) || Physics2D.OverlapPoint(_right.position, _wallLayers))
         {
-            bool towardsPlayer = (_transform.position.y - _player.transform.position.y < 0) == (_direction.y < 0);
+            bool towardsPlayer = (_transform.position.y - _player.transform.position.y < 0) != (_direction.y < 0);
 
             _direction = new Vector2(-_direction.x, _direction.y * (towardsPlayer == true ? -1 : 1));
 

@@ -38,6 +38,7 @@ public class Projectile : MonoBehaviour
     float _spawnTime;
 
     float _initialTurnSpeed, _initialTurnSpeedAltered;
+    int _initialPenetrateCount;
 
     Vector3 _startPos;
     float _sqrTravelDistance;
@@ -83,9 +84,11 @@ public class Projectile : MonoBehaviour
     TrailRenderer tr;
     private void Awake()
     {
-        // Kept so Reset can restore turn speeds that homing decays during a bullet's life.
+        // Kept so Reset can restore turn speeds that homing decays, and the penetrations that hits
+        // use up, during a bullet's life.
         _initialTurnSpeed = m_TurnSpeed;
         _initialTurnSpeedAltered = m_TurnSpeedAltered;
+        _initialPenetrateCount = m_PenetrateCount;
     }
     private Transform _transform;
     private void Start()
@@ -494,6 +497,8 @@ public class Projectile : MonoBehaviour
         _reAimed = false;
         m_TurnSpeed = _initialTurnSpeed;
         m_TurnSpeedAltered = _initialTurnSpeedAltered;
+        m_PenetrateCount = _initialPenetrateCount;
+        _thingsHit.Clear();
         _lastFramePos = transform.position;
         _despawned = false;
     }

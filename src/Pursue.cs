@@ -122,7 +122,7 @@ public class Pursue : MonoBehaviour
 
                 // Flips only when facing disagrees with movement, and mirrors the fire origin at
                 // the same time so that it stays on the facing side.
-                if (_sprite.flipX != m_MoveDirection.x < 0)
+                if (_sprite.flipX != (m_State == PursueStates.flee ? -m_MoveDirection.x : m_MoveDirection.x) < 0)
                 {
                     _sprite.flipX = !_sprite.flipX;
 

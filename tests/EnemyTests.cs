@@ -19,9 +19,9 @@ public class EnemyTests : SceneTest
     static float HealthOf(GameObject g) => Host.Get<float>(g.GetComponent<Health>(), "m_CurrentHealth");
 
     /// <summary>A still walker that neither chases nor attacks: a target for bullets.</summary>
-    static GameObject Target(Arena a, Vector3 at)
+    static GameObject Target(Arena a, Vector3 at, GameObject prefab = null)
     {
-        GameObject e = Spawn(a.EnemyPrefab, at);
+        GameObject e = Spawn(prefab ?? a.EnemyPrefab, at);
         e.GetComponent<Pursue>().enabled = false;
         e.GetComponent<RadiusAttack>().enabled = false;
         return e;
@@ -65,6 +65,33 @@ public class EnemyTests : SceneTest
         Assert.True(e == null);
         Assert.Equal(0, Count("Corpse"));
         Assert.True(Count("Splatter") >= 1);
+    }
+
+    [Fact]
+    public void J08_HitsAfterDeathDoNotRunDeathAgain()
+    {
+        Arena a = Build();
+        GameObject e = Target(a, new Vector3(4, 0));
+        Host.Set(e.GetComponent<EnemyHealth>(), "m_BypassRegularDeath", true);
+        Host.Step();
+        e.GetComponent<Health>().ChangeHealth(-5, Vector2.right);
+        e.GetComponent<Health>().ChangeHealth(-1, Vector2.right);   // the same frame, before the destroy
+        Host.Step();
+        Assert.Equal(1, Count("Corpse"));
+        Assert.Equal(0, Host.Get<int>(a.EnemyCounter, "m_Count"));
+    }
+
+    [Fact]
+    public void J08_BossDeathWithResetFlagBlastsAsRegularDeath()
+    {
+        Arena a = Build();
+        GameObject boss = Target(a, new Vector3(3, 0), a.BossPrefab), near = Target(a, new Vector3(6, 1)), far = Target(a, new Vector3(12, 0));
+        Host.Step();
+        boss.GetComponent<EnemyHealth>().Die(Vector2.up, 1, false);   // as a kamikaze boss's attack does
+        Host.Step();
+        Assert.True(near == null, "an enemy within 5 units dies in the blast");
+        Assert.Equal(3, HealthOf(far));
+        Assert.True(a.PlayerHealth != null && !a.PlayerHealth.Bleeding, "the player, 3 units away, is spared");
     }
 
     // ---------- J09 enemy behaviours ----------
@@ -156,6 +183,22 @@ public class EnemyTests : SceneTest
         Assert.True(moves.Max(p => p.x) - moves.Min(p => p.x) > 5, "the mover travels");
     }
 
+    [Fact]
+    public void J09_PingPongTopBounceKeepsMovingAwayFromThePlayer()
+    {
+        Build();
+        GameObject mover = Make("Mover", new Vector3(-10, 8));
+        PingPongMove move = mover.AddComponent<PingPongMove>();
+        foreach (var (f, at) in new[] { ("_top", Vector3.up), ("_bot", Vector3.down), ("_left", Vector3.left), ("_right", Vector3.right) })
+            Host.Set(move, f, Make(f, mover.transform.position + at * 0.5f, mover.transform).transform);
+        Host.Set(move, "_wallLayers", Arena.Walls); Host.Set(move, "speed", 8f); Host.Set(move, "_sr", mover.AddComponent<SpriteRenderer>());
+        Host.Step();
+        Host.Set(move, "_direction", new Vector2(-1, 1).normalized * 8);   // up and left, away from the player at the origin
+        Host.Run(0.25f);   // into the top wall at y = 9
+        Vector2 dir = Host.Get<Vector2>(move, "_direction");
+        Assert.True(dir.x < 0 && dir.y < 0, "bounced down, still away from the player: " + dir);
+    }
+
     // ---------- J10 enemy bullets ----------
 
     static GameObject Firer(string name, Vector3 at)
@@ -217,6 +260,43 @@ public class EnemyTests : SceneTest
         Assert.Equal(new Vector3(10, 0, 0), first.transform.position);
     }
 
+    /// <summary>A gunner at (-10, 5) whose pooled bullets, set up by <paramref name="bullet"/>, hit enemies.</summary>
+    static ProjectileGun EnemyHittingGun(Arena a, params (string, object)[] bullet)
+    {
+        Projectile p = Host.Get<GameObject>(a.ProjectilePool, "m_SelfPropelledReg").GetComponent<Projectile>();
+        Host.Set(p, "_actorLayers", Arena.Enemies);
+        foreach (var (f, v) in bullet) Host.Set(p, f, v);
+        GameObject g = Firer("Gunner", new Vector3(-10, 5));
+        var gun = g.AddComponent<ProjectileGun>();
+        Host.Set(gun, "m_Type", Projectile.ProjTypes.selfPropReg); Host.Set(gun, "origin", g.transform);
+        Host.Step();
+        return gun;
+    }
+
+    [Fact]
+    public void J10_ReusedPenetratingBulletGetsItsCountBack()
+    {
+        Arena a = Build();
+        ProjectileGun gun = EnemyHittingGun(a, ("m_Penetrate", true), ("m_PenetrateCount", 1));
+        GameObject first = Target(a, new Vector3(-7, 5)), second = Target(a, new Vector3(-3, 5));
+        for (int shot = 0; shot < 2; shot++) { gun.Fire(Vector2.right, gun.gameObject); Host.Run(1.5f); }
+        Assert.Single(Host.AllObjects, o => o.name == "EnemySelfPropelled(Clone)");
+        Assert.Equal(1, HealthOf(first));
+        Assert.True(second != null && HealthOf(second) == 3, "each shot stops at its one hit");
+    }
+
+    [Fact]
+    public void J10_ReusedExplodingBulletBlastsEarlierTargetsAgain()
+    {
+        Arena a = Build();
+        ProjectileGun gun = EnemyHittingGun(a, ("m_Explode", true), ("m_ExplosionRadius", 2f));
+        GameObject hit = Target(a, new Vector3(-7, 5)), beside = Target(a, new Vector3(-7, 6.5f));
+        for (int shot = 0; shot < 2; shot++) { gun.Fire(Vector2.right, gun.gameObject); Host.Run(1); }
+        Assert.Single(Host.AllObjects, o => o.name == "EnemySelfPropelled(Clone)");
+        Assert.Equal(1, HealthOf(hit));
+        Assert.Equal(1, HealthOf(beside));   // caught by both blasts
+    }
+
     // ---------- J11 path grid ----------
 
     static Node NodeAt(Arena a, float x, float y) => Host.Get<Node[,]>(a.Grid, "m_Grid")[(int)x + 32, (int)y + 17];
@@ -272,6 +352,20 @@ public class EnemyTests : SceneTest
         Assert.Equal(1, boxes.Count(b => b.transform.parent == room.transform && b.transform.position == new Vector3(3, 3)));
         Assert.True(boxes.Length >= 10);
         Assert.All(boxes, b => Assert.False(a.Grid.NodeFromWorldPosistion(b.transform.position).IsWall));
+    }
+
+    [Fact]
+    public void J11_QuarterRadiusGridCoversTheArena()
+    {
+        Arena a = ArenaScene.Build(waves: false, music: false);
+        Host.Set(a.Grid, "m_NodeRadius", 0.25f);
+        Host.Step();
+        Node[,] grid = Host.Get<Node[,]>(a.Grid, "m_Grid");
+        Assert.Equal(new[] { 130, 70 }, new[] { grid.GetLength(0), grid.GetLength(1) });
+        Assert.True(a.Grid.NodeFromWorldPosistion(new Vector3(20, 5)).IsWall);   // the right wall
+        Assert.Equal(new Vector3(13.75f, 7.75f), a.Grid.NodeFromWorldPosistion(new Vector3(13.8f, 7.8f)).Position);
+        Host.Run(0.5f);   // a flow field tick over the whole grid
+        Assert.Equal(44, a.Grid.NodeFromWorldPosistion(new Vector3(13.8f, 7.8f)).FlowDistance);
     }
 
     [Fact]
