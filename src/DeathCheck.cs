@@ -73,6 +73,10 @@ public class DeathCheck : MonoBehaviour
 
             GameObject enemyHit = Physics2D.BoxCast(_posLastFrame, m_Bounds, 0.0f, (Vector2)pos - _posLastFrame, ((Vector2)pos - _posLastFrame).magnitude, _enemies).collider?.gameObject;
             bool overlapEnemy = Physics2D.OverlapBox(pos, m_Bounds, 0.0f, _enemies);
+            if (obstacleHit || overlapObstacle || enemyHit != null || overlapEnemy)
+            {
+                Die();
+            }
             // Must be updated every frame. Teleports go through InformOfTeleport, so the next
             // sweep does not span the jump.
             _posLastFrame = pos;

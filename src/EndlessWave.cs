@@ -186,7 +186,10 @@ public class EndlessWave : MonoBehaviour, IWaveManager
     {
         foreach (GameObject enemy in enemies)
         {
+            int live = m_LiveEnemies;
             SpawnEnemy(enemy, false);
+            // A spawner the music section skipped takes back the repeats counted for it.
+            if (m_LiveEnemies == live) m_LiveEnemies -= enemy.GetComponent<ThingSpawner>().Repeat;
         }
     }
 

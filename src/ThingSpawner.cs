@@ -123,6 +123,7 @@ public class ThingSpawner : MonoBehaviour {
 					Destroy(gameObject);
 				}
 				else {
+					m_SpawnType = SpawnTypes.delay;
 					m_Delay = m_PostInitInterval;
 					m_Repeat--;
 					m_StartTime = Time.time;

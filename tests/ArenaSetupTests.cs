@@ -126,6 +126,38 @@ public class ArenaSetupTests : SceneTest
         Near(new Vector3(6, 0), Assert.Single(Enemies("Walker")).transform.position, 0.5f);   // spawned there, then pursuing
     }
 
+    [Fact]
+    public void J15_RepeatsAtLoadWaitPostInitInterval()
+    {
+        Arena a = Calm();
+        ThingSpawner s = Object.Instantiate(a.EnemySpawnerPrefab, new Vector3(2, 0), Quaternion.identity);
+        Host.Set(s, "m_Repeat", 2);
+        s.DoNotRandomise();
+        Host.Run(0.5f);   // the player is in its radius: the first round at once
+        Assert.Single(Enemies("Walker"));
+        Host.Run(1);      // each later round after m_PostInitInterval 1 s
+        Assert.Equal(2, Enemies("Walker").Length);
+        Host.Run(1);
+        Assert.Equal(3, Enemies("Walker").Length);
+        Assert.Empty(Markers());
+    }
+
+    [Fact]
+    public void J15_FillerAfterIntroSkippedARepeatingSpawner()
+    {
+        Arena a = Calm(waves: true);
+        MusicManager.Section = MusicManager.MusicSection.Intro;
+        Host.Set(a.EnemySpawnerPrefab, "m_Repeat", 1);
+        Host.Set(a.EndlessWave, "m_SpawnCredits", 2f);
+        Host.Set(a.EndlessWave, "m_SpawnInterval", 1000f);
+        Host.Run(7);   // two spawners drawn, the intro skips the second; the first spawns twice
+        EnemyHealth[] walkers = Enemies("Walker");
+        Assert.Equal(2, walkers.Length);
+        foreach (EnemyHealth w in walkers) w.ChangeHealth(-100, Vector2.up);
+        Host.Step();
+        Assert.Single(Markers());   // none alive: the filler
+    }
+
     // ---- J16 Arena set-up ----
 
     /// <summary>A second arena, "Tower", off until picked, with one decal and its own start.</summary>
@@ -239,6 +271,29 @@ public class ArenaSetupTests : SceneTest
         Near(new Vector3(1 + rig.position.x / 4, 1 + rig.position.y / 2, 5), layer.transform.position);
         Near(new Vector3(Mathf.Round(p.x * 16) / 16, Mathf.Round(p.y * 16) / 16, 0), snapped.position);
         Assert.Equal(new Vector3(4, 2), lead.localPosition);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void J17_DeathCheckObstacleOrEnemy(bool enemy)
+    {
+        Arena a = Calm();
+        int layer = enemy ? Arena.EnemyLayer : 20;
+        With(a.Player.AddComponent<DeathCheck>(), "_deathFloor", -100f, "m_Bounds", Vector2.one, enemy ? "_enemies" : "m_Obstacles", Arena.Mask(layer));
+        GameObject thing = Make("Thing", new Vector3(3, 0));
+        thing.layer = layer;
+        thing.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 4);
+        Host.Step();
+        float most = 0;
+        for (int i = 0; i < 60; i++)
+        {
+            Input.SetAxis("Horizontal", 1);
+            Host.Step();
+            most = Mathf.Max(most, ((Vector2)(a.Camera.transform.position - a.CameraFollow.transform.position)).magnitude);
+        }
+        Assert.True(a.Player.transform.position.x > 3.5f, "flown through: " + a.Player.transform.position);
+        Assert.True(most > 0.1f, "DeathCheck shakes the camera: " + most);
     }
 
     [Theory]
