@@ -82,7 +82,7 @@ public class AchievementManager : MonoBehaviour
 
                 foreach (Stat stat in _statNames.Keys)
                 {
-                    // Caches server values so SetStat can add to them.
+                    // Caches the server values as this callback reads them.
                     SteamUserStats.GetStat(_statNames[stat], out blankValue);
                     statValues[stat] = blankValue;
                 }
@@ -134,9 +134,9 @@ public class AchievementManager : MonoBehaviour
 
 	private void SetSteamStat(Stat type, int amount)
 	{
-		// Adds to the value cached at the last read, but the cache is not updated here, so two
-		// calls before a reload both add to the same base.
-		SteamUserStats.SetStat(_statNames[type], statValues[type] + amount);
+		// Adds to the client's current value, which SetStat keeps, so calls before a reload add up.
+		SteamUserStats.GetStat(_statNames[type], out int current);
+		SteamUserStats.SetStat(_statNames[type], current + amount);
 		SteamUserStats.StoreStats();
 	}
 	
@@ -171,9 +171,9 @@ public class AchievementManager : MonoBehaviour
 	    if (achieved == false)
 	    {
             SteamUserStats.SetAchievement(_achievementNames[type]);
-            _unlockedAchievements.Add(type);
             SteamUserStats.StoreStats();
         }
+	    _unlockedAchievements.Add(type);
     }
 
 

@@ -84,6 +84,8 @@ public class MenuManager : MonoBehaviour
         // The current level and its index are saved before the switch so BackOutOfMenu can restore
         // the same entry.
         _upperMenuLevels.Push(_activeItems);
+        _previousTitles.Push(_title.text);
+        _title.text = name;
         foreach (var item in _activeItems)
         {
             item.gameObject.SetActive(false);
@@ -105,6 +107,7 @@ public class MenuManager : MonoBehaviour
                 item.gameObject.SetActive(false);
             }
             SetActiveItems(_upperMenuLevels.Pop());
+            _title.text = _previousTitles.Pop();
             _index = _parentIndexes.Pop();
             CycleMenuItem(0);
         }

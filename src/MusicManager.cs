@@ -120,6 +120,8 @@ public class MusicManager : MonoBehaviour {
 			// jank but stops clicks when we pause
 			if (pitch == 0) {
 				m_Audio.volume = 0;
+			} else {
+				m_Audio.volume = 1;
 			}
 		}
 	}

@@ -42,6 +42,7 @@ public class SFX : MonoBehaviour
 
     void Awake()
     {
+        aud = GetComponent<AudioSource>();
         if (instance == null)
         {
             instance = this;
@@ -57,7 +58,6 @@ public class SFX : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        aud = GetComponent<AudioSource>();
     }
 
     public void PlayFX(AudioClip clip)

@@ -21,6 +21,7 @@ public class MenuTests : SceneTest
         _menu = g.AddComponent<MenuManager>();
         Host.Set(_menu, "_activeColor", Lit);
         Host.Set(_menu, "_idleColor", Idle);
+        Host.Set(_menu, "_title", Make("Title").AddComponent<Text>());
     }
 
     public override void Dispose() { ResetGlobals(); base.Dispose(); }

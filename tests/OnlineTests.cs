@@ -216,6 +216,19 @@ public class OnlineTests : SceneTest
     }
 
     [Fact]
+    public void J23_KillStatIncrementsAddUp_AlsoBeforeTheStatsArrive()
+    {
+        SteamHost.SeedStat("NumKills", 40);
+        AchievementManager achievements = BuildGame().AchievementManager;
+        Host.Step();   // started; the stats callback has not come yet
+        achievements.SetStat(Stat.Kills, 5);
+        Host.Steps(2);
+        achievements.SetStat(Stat.Kills, 3);
+        achievements.SetStat(Stat.Kills, 2);   // no reload between the two
+        Assert.Equal(50, SteamHost.GetStat("NumKills"));
+    }
+
+    [Fact]
     public void J23_AchievementIsUnlockedAndStoredOnlyOnce()
     {
         AchievementManager achievements = BuildGame().AchievementManager;

@@ -42,6 +42,8 @@ public class SoundTests : SceneTest
         Assert.All(src, s => Assert.Equal(0.5f, s.pitch));
         a.MusicManager.SetAudioPitch(0);   // pitch 0 also mutes
         Assert.All(src, s => Assert.Equal(0f, s.volume));
+        a.MusicManager.SetAudioPitch(1);   // resumed: heard again
+        Assert.All(src, s => Assert.Equal(1f, s.volume));
     }
 
     [Theory]   // the first wave (2 s) buys six one-credit spawners; the section the music set thins them
@@ -74,6 +76,16 @@ public class SoundTests : SceneTest
         Object.Instantiate(blast);   // plays its type on Awake and shakes the camera
         Assert.Equal(new[] { "HeavyGunClips", "ping", "Teleports" }, a.SFX.GetComponent<AudioSource>().PlayedOneShots.Select(c => c.name));
         Assert.Equal(2f, Host.Get<float>(a.CameraFollow, "shakeScale"));
+    }
+
+    [Fact]
+    public void J20_PlayOnAwakeTriggerInTheSceneAtLoad()
+    {
+        Arena a = ArenaScene.Build(waves: false, music: false);
+        GameObject blast = Host.NewPrefab("Blast");
+        Host.Set(blast.AddComponent<SFXTrigger>(), "m_PlayOnAwake", true);
+        Object.Instantiate(blast);   // its Awake comes before SFX's Start, as at scene load
+        Assert.Single(a.SFX.GetComponent<AudioSource>().PlayedOneShots);
     }
 
     [Theory]
