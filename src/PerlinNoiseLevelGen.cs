@@ -47,8 +47,8 @@ public class PerlinNoiseLevelGen : MonoBehaviour
     void Start()
     {
         // Sorts the thresholds so that between and outside work whatever order they were entered
-        // in.
-        if (m_Threshold > m_Threshold2)
+        // in. Above and below use only m_Threshold, so theirs is left alone.
+        if ((m_ThresholdType == ThresholdTypes.between || m_ThresholdType == ThresholdTypes.outside) && m_Threshold > m_Threshold2)
         {
             float tempThreshold = m_Threshold;
             m_Threshold = m_Threshold2;

@@ -122,8 +122,11 @@ public class RoomManager : MonoBehaviour
         {
             Destroy(marker);
         }
-        // Markers are destroyed here, but room objects already spawned from the previous layout
-        // are not.
+        // Room objects already spawned from the previous layout go with their markers.
+        foreach (Room room in _placedRooms.Values)
+        {
+            Destroy(room.Object);
+        }
         _justPlacedDummyRoom = true;
         _placedMarkers.Clear();
         _placedRooms.Clear();
@@ -143,10 +146,11 @@ public class RoomManager : MonoBehaviour
 
         
         // Added after the start room, so a blocked (0,0) would throw on a duplicate key; a blocked
-        // cell already on the frontier can still be picked later and then also throws.
+        // cell the start room already put on the frontier is taken off it.
         foreach(Vector2Int item in _initialBlockedPositions)
         {
             _placedRooms.Add(item, new Room(item, RoomType.Dummy, null, null, _index));
+            _potentialPositions.Remove(item);
             _index++;
         }
 

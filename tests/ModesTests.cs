@@ -186,6 +186,24 @@ public class ModesTests : SceneTest
         Assert.StartsWith("00:02:", s.End.text);
     }
 
+    [Fact]
+    public void J33_AboveThresholdIgnoresTheUnusedSecondThreshold()
+    {
+        HashSet<Vector3Int> Cave(float threshold2)
+        {
+            Host.NewScene();
+            Sea s = BuildSea(new Vector3(0, -3), seed: 3000000);
+            Host.Set(s.Gen, "m_Threshold2", threshold2);
+            Host.Steps(2);
+            s.Gen.Generate();
+            Host.Step();
+            return s.Map.UsedCells.ToHashSet();
+        }
+        HashSet<Vector3Int> cave = Cave(1f);
+        Assert.NotEmpty(cave);
+        Assert.True(cave.SetEquals(Cave(0f))); // left at its default, the second threshold changes nothing
+    }
+
     // ---------- shared: the player, GameManager and its grid ----------
 
     static GameObject BuildWorld()
@@ -235,7 +253,7 @@ public class ModesTests : SceneTest
         return room;
     }
 
-    static (RoomManager, GameObject) BuildRooms(int enemiesPerRoom)
+    static (RoomManager, GameObject) BuildRooms(int enemiesPerRoom, params Vector2Int[] blocked)
     {
         GameObject player = BuildWorld();
         var picker = Make("Picker").AddComponent<RoomPicker>();
@@ -246,6 +264,7 @@ public class ModesTests : SceneTest
         Host.Set(rm, "_roomsToPlacePublic", 3);
         Host.Set(rm, "_chanceToPlaceEmptyRoom", 0f);
         Host.Set(rm, "_chanceToPlaceDummyRoom", 0f);
+        Host.Set(rm, "_initialBlockedPositions", blocked.ToList());
         foreach (string m in new[] { "_mapMarker", "_dummyMapMarker", "_potentialMarker", "_emptyMarker", "_battleMarker", "_storeMarker" })
             Host.Set(rm, m, Host.NewPrefab(m));
         Host.Step();
@@ -324,6 +343,14 @@ public class ModesTests : SceneTest
         AssertSides(rm, next, "gate");
         Kill(enemies[1]);
         AssertSides(rm, next, "open");
+    }
+
+    [Fact]
+    public void J34_BlockedCellsBesideTheStartAreNeverPicked()
+    {
+        (RoomManager rm, _) = BuildRooms(1, Vector2Int.up, Vector2Int.right);
+        Assert.Equal(3, Layout(rm).Count(r => r.Value.RoomType == RoomType.Basic));
+        Assert.All(new[] { Vector2Int.up, Vector2Int.right }, p => Assert.Equal(RoomType.Dummy, Layout(rm)[p].RoomType));
     }
 
     [Fact]
