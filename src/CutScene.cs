@@ -115,7 +115,8 @@ public class CutScene : MonoBehaviour
         m_CurrentLineIndex = 0;
         m_CurrentLineTyped = "";
         m_CurrentLine = m_DialogueLines[m_DialogueIndex].Replace("\\n", "\n").ToCharArray();
-        m_DialogueState = DialogueStates.typing;
+        // An empty line has no letter to type, so it is shown at once.
+        m_DialogueState = m_CurrentLine.Length > 0 ? DialogueStates.typing : DialogueStates.idling;
         // Backdating the timer by one interval makes the first letter appear on the next frame.
         m_TypingTimer = Time.time - m_TypingInterval;
     }

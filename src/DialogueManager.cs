@@ -236,7 +236,8 @@ public class DialogueManager : MonoBehaviour
         m_CurrentLineString = _dialogueLines[index].Replace("\\n", "\n");
         m_CurrentLineChars = m_CurrentLineString.ToCharArray();
 
-        _typingState = TypingStates.TYPING;
+        // An empty line has no letter to type, so it is shown at once.
+        _typingState = m_CurrentLineChars.Length > 0 ? TypingStates.TYPING : TypingStates.IDLE;
         // Setting the timer one interval back makes the first letter appear on the next Update.
         m_TypingTimer = Time.time - m_TypingInterval;
     }

@@ -109,24 +109,23 @@ public struct LevelStats
 			}
 		}
 
-		// Holding L with 8, 9 or 0 restarts from the first cutscene; LoadCutscene(0) advances the
-		// index to 1 straight after it is set to 0.
+		// Holding L with 8, 9 or 0 restarts from the first cutscene.
 		if (Input.GetKey(KeyCode.L))
 		{
 			if (Input.GetKeyDown(KeyCode.Alpha8))
 			{
 				m_LevelIndex = 0;
-				LoadCutscene(0);
+				LoadCutscene(0, 0);
 			}
 			if (Input.GetKeyDown(KeyCode.Alpha9))
 			{
 				m_LevelIndex = 0;
-				LoadCutscene(0);
+				LoadCutscene(0, 0);
 			}
 			if (Input.GetKeyDown(KeyCode.Alpha0))
 			{
 				m_LevelIndex = 0;
-				LoadCutscene(0);
+				LoadCutscene(0, 0);
 			}
 		}
 	}
@@ -169,7 +168,8 @@ public struct LevelStats
 	}
 
 	/// <summary>
-	/// Sets the new-record flags against the previous entry, then stores this run's values.
+	/// Sets the new-record flags against the previous entry, then stores the best score and time
+	/// with this run's result.
 	/// </summary>
 	public void SendLevelStats(ulong score, float time, bool completed)
 	{
@@ -195,7 +195,7 @@ public struct LevelStats
 				m_NewCompleted = true;
 			}
 
-			m_StatsDict[m_LevelIndex] = new LevelStats(score, time, completed);
+			m_StatsDict[m_LevelIndex] = new LevelStats(prevScore, prevTime, completed);
 		}
 		else
 		{

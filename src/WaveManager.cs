@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -119,9 +120,8 @@ public class WaveManager : MonoBehaviour, IWaveManager {
 
 				m_EnemyAndPosString = m_WaveString[j].Split('|');
 
-				// float.Parse uses the current culture, so decimal separators in the file must
-				// match it.
-				w.Delay = float.Parse(m_EnemyAndPosString[m_EnemyAndPosString.Length-1]);
+				// The file's decimal separator is always '.', whatever the machine's culture.
+				w.Delay = float.Parse(m_EnemyAndPosString[m_EnemyAndPosString.Length-1], CultureInfo.InvariantCulture);
 
 				for (int k = 0; k < m_EnemyAndPosString.Length-1; k++) { // Enemy and pos
 					Waves.EnemyandPos ep = new Waves.EnemyandPos();
@@ -130,8 +130,8 @@ public class WaveManager : MonoBehaviour, IWaveManager {
 
 					ep.Enemy = m_EnemyAndPosElementsString[0];
 					ep.Position = new Vector3(
-						float.Parse(m_EnemyAndPosElementsString[1]),
-						float.Parse(m_EnemyAndPosElementsString[2])
+						float.Parse(m_EnemyAndPosElementsString[1], CultureInfo.InvariantCulture),
+						float.Parse(m_EnemyAndPosElementsString[2], CultureInfo.InvariantCulture)
 					);
 
 					w.Enemies.Add(ep);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -136,6 +137,27 @@ public class StoryTests : SceneTest
     }
 
     [Fact]
+    public void J30_WaveFileFractionsReadAlikeInACommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(",", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            Add<PublicVars>("PublicVars");
+            Waves("basicPursue,1.5,-2.25|0.5!basicRanged,0,0|0!0", new AudioClip("Go", 1));
+            Host.Step();
+            Assert.Equal(new[] { new Vector3(1.5f, -2.25f) }, Spawned("basicPursue"));
+            Host.Run(0.625f);   // the first wave's half-second delay
+            Assert.Single(Spawned("basicRanged"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void WaveFileEnemyNotInDictionary_Throws()
     {
         Add<PublicVars>("PublicVars");
@@ -227,6 +249,18 @@ public class StoryTests : SceneTest
         Press("Positive");
         Host.Step();
         Assert.Equal(next, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J31_LevelStatsKeepTheBestRun()
+    {
+        var levels = Levels();
+        levels.SendLevelStats(1000, 90f, true);
+        levels.SendLevelStats(400, 30f, false);   // a worse, failed retry
+        Assert.Equal((1000UL, 90f, false), (levels.CurrentLevel.Score, levels.CurrentLevel.Time, levels.CurrentLevel.Completed));
+        levels.SendLevelStats(800, 60f, true);    // beats the retry, not the best
+        Assert.False(Host.Get<bool>(levels, "m_NewScore"));
+        Assert.False(Host.Get<bool>(levels, "m_NewTime"));
     }
 
     [Fact]
