@@ -122,7 +122,7 @@ public class AStarGrid : MonoBehaviour {
             var neighborNodes = GetNeighboringNodes(m_Grid[x, y]);
             foreach (var neighbor in neighborNodes) {
                 if (!neighbor.IsWall) {
-                    indicator.transform.position = m_Grid[x, y].Position;
+                    indicator.transform.position = neighbor.Position;
                     return neighbor;
                 }
             }

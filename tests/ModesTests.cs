@@ -436,7 +436,7 @@ public class ModesTests : SceneTest
         Assert.Equal(30, Host.Get<int>(grid, "m_GridSizeX"));
         Assert.Equal(new Vector3(25.5f, -1), grid.NodeFromWorldPosistion(new Vector3(25.5f, -1)).Position);   // a room point: its own node
         Node beside = grid.NodeFromWorldPosistion(new Vector3(34.5f, 3));   // the wall's node: a free neighbour instead
-        Assert.Equal(new Vector3(34.5f, 3), indicator.transform.position);
+        Assert.Equal(beside.Position, indicator.transform.position);
         Assert.False(beside.IsWall);
         Assert.Equal(1, (beside.Position - new Vector3(34.5f, 3)).magnitude, 3);
         Assert.True(Spawned(st).activeInHierarchy);
