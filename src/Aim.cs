@@ -575,40 +575,40 @@ public class Aim : MonoBehaviour
                     // OverlapBox takes a full size, so doubling HalfBounds gives the player's
                     // whole box. The checks below halve the axis that touches a floor, ceiling or
                     // wall when the dash runs along it, so the box does not overlap that surface.
-                    var halfBounds = m_Gravity.HalfBounds * 2;
+                    var boxSize = m_Gravity.HalfBounds * 2;
                     if (m_Gravity.Grounded || m_Gravity.Ceilinged)
                     {
                         if (m_TeleportDir.y == 0f)
                         {
-                            halfBounds = new Vector2(m_Gravity.HalfBounds.x * 2, m_Gravity.HalfBounds.y);
+                            boxSize = new Vector2(m_Gravity.HalfBounds.x * 2, m_Gravity.HalfBounds.y);
                         }
                     }
                     if (m_Gravity.LeftWalled || m_Gravity.RightWalled)
                     {
                         if (m_TeleportDir.x == 0f)
                         {
-                            halfBounds = new Vector2(m_Gravity.HalfBounds.x, m_Gravity.HalfBounds.y * 2);
+                            boxSize = new Vector2(m_Gravity.HalfBounds.x, m_Gravity.HalfBounds.y * 2);
                         }
                     }
                     //check if we have a wall in between us and where the player intends to go
-                    if (Physics2D.OverlapBox(transform.position + m_TeleportDir*m_TeleportDistance, halfBounds, 0f, m_WallLayers))
+                    if (Physics2D.OverlapBox(transform.position + m_TeleportDir*m_TeleportDistance, boxSize, 0f, m_WallLayers))
                     {
                         //store how much distance we could move before we would hit a wall.
-                        var bool1 = false;
+                        var foundFreeSpot = false;
                         // Scans from 1.125 times the distance down to 0 in steps of 1/16 and keeps
                         // the first box that is free. With distance 4 it tries 4.5, 4.25, 4.0 and
                         // so on. Because 1.125 is tried first, a free spot just past a thin wall
-                        // is taken. bool1 makes the remaining passes do nothing.
+                        // is taken. foundFreeSpot makes the remaining passes do nothing.
                         for (float i = 1.125f; i >= 0f; i -= 0.0625f)
                         {
-                            if (bool1) continue;
-                            if (!Physics2D.OverlapBox(transform.position + m_TeleportDir*i*m_TeleportDistance, halfBounds, 0f, m_WallLayers))
+                            if (foundFreeSpot) continue;
+                            if (!Physics2D.OverlapBox(transform.position + m_TeleportDir*i*m_TeleportDistance, boxSize, 0f, m_WallLayers))
                             {
                                 tpDir = m_TeleportDir * i * m_TeleportDistance;
                                 // moveDist includes the overshoot so the damage cast reaches past
                                 // the landing spot.
                                 moveDist = (m_TeleportDistance * i) + m_TeleportDamageOvershoot;
-                                bool1 = true;
+                                foundFreeSpot = true;
                             }
                         }
                     }
@@ -672,7 +672,7 @@ public class Aim : MonoBehaviour
                             }
 
                             // The streak only grows on dashes that leave fewer than 2 charges. The
-                            // third such dash and every later one add to the multiplier. Line 380
+                            // third such dash and every later one add to the multiplier. The recharge
                             // resets the streak once all charges are back.
                             if (m_CurrentTeleCharges < 2)
                             {
@@ -1114,9 +1114,9 @@ public class Aim : MonoBehaviour
                     new Vector2(Camera.main.transform.position.x, Camera.main.transform.position.y), true);
                 break;
             case UpgradeType.FireRate:
-                var firingRate = m_FireInterval;
-                firingRate *= _firerateUpgradeRatio;
-                m_FireInterval = firingRate;
+                var fireInterval = m_FireInterval;
+                fireInterval *= _firerateUpgradeRatio;
+                m_FireInterval = fireInterval;
                 // Shown as shots per second, the inverse of the full interval.
                 PublicVars.instance.Popup.DisplayScore(string.Format("Fire Rate\n{0:n2}", (1f/(m_FireInterval + _fireIntervalBase))),
                     new Vector2(Camera.main.transform.position.x, Camera.main.transform.position.y), true);

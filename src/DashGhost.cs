@@ -19,7 +19,7 @@ public class DashGhost : MonoBehaviour
         // Ghost 1 sits at startPos and the last ghost at endPos. For example, total 5 and index 3
         // give a ratio of 0.5. It needs Start to have run first, because sr and anim are set
         // there.
-        float ratio = Mathf.InverseLerp(1, (float)total, index);
+        float ratio = Mathf.InverseLerp(1, total, index);
         transform.position = Vector3.Lerp(startPos, endPos, ratio);
 
         transform.localScale = sprite.transform.localScale;

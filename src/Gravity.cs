@@ -1,5 +1,4 @@
 using UnityEngine;
-using MyVector = UnityEngine.Vector2;
 
 /// <summary>
 /// Moves the player's craft by thrust with drag, stopping it against ground, ceiling and wall
@@ -11,7 +10,7 @@ public class Gravity : MonoBehaviour
     private float m_PerFrameVelocity;
     private float m_PerFrameSpeed;
 
-    [SerializeField] private MyVector m_HalfBounds;
+    [SerializeField] private Vector2 m_HalfBounds;
     [SerializeField] private float m_Inset;
     [SerializeField] private LayerMask m_GroundLayers;
     [SerializeField] private LayerMask m_WallLayers;
@@ -20,7 +19,7 @@ public class Gravity : MonoBehaviour
     [SerializeField] private float m_CeilingDistance;
     [SerializeField] private float m_LeftWallDistance;
     [SerializeField] private float m_RightWallDistance;
-    public MyVector HalfBounds => m_HalfBounds;
+    public Vector2 HalfBounds => m_HalfBounds;
     private bool m_Grounded;
     /// <summary>
     /// Grounded and the other contact flags read the last cast distance, so they count anything
@@ -168,12 +167,12 @@ public class Gravity : MonoBehaviour
     {
         // Drag is interpolated between the overheat and normal values by the weapon's heat factor,
         // then raised for 0.2 seconds after each shot.
-        float movementSpeedRatio = Mathf.Lerp(m_OverHeatDrag, m_SpaceDrag, m_Aim.HeatSpeedReduction());
+        float drag = Mathf.Lerp(m_OverHeatDrag, m_SpaceDrag, m_Aim.HeatSpeedReduction());
         if (Time.time < m_Aim.LastFired + 0.2f)
-            movementSpeedRatio += m_FiringBonusDrag;
+            drag += m_FiringBonusDrag;
         // Exponential decay per frame: drag 4 at 60 fps removes about 6.7% of the momentum each
         // frame.
-        m_MomentumDirection -= m_MomentumDirection * movementSpeedRatio * Time.deltaTime;
+        m_MomentumDirection -= m_MomentumDirection * drag * Time.deltaTime;
 
         // Normalized, so diagonal input thrusts no harder than straight input.
         m_ThrustDirection = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical")).normalized;
@@ -233,15 +232,15 @@ public class Gravity : MonoBehaviour
     /// </summary>
     private void TryVerticalMovement(float speed)
     {
-        bool useGravity = System.Math.Abs(speed) > 0.01f;
-        speed = useGravity ? speed : 1;
+        bool movingVertically = System.Math.Abs(speed) > 0.01f;
+        speed = movingVertically ? speed : 1;
         m_PerFrameVelocity = speed * Time.deltaTime;
         // Both vertical casts reuse the front and back hit fields; only the ceiling results
         // survive this call.
         m_GroundDistance = CastRays(out m_FrontHit, out m_BackHit, Vector2.down, m_BottomLeft, m_BottomRight, Mathf.Abs(m_PerFrameVelocity), m_GroundLayers);
         m_CeilingDistance = CastRays(out m_FrontHit, out m_BackHit, Vector2.up, m_TopLeft, m_TopRight, Mathf.Abs(m_PerFrameVelocity), m_CeilingLayers);
 
-        if (useGravity)
+        if (movingVertically)
         {
             if (m_PerFrameVelocity < 0)
             {

@@ -158,8 +158,8 @@ public class GravityOld : MonoBehaviour
 
     float CastGroundRays()
     {
-        m_FrontHit = Physics2D.Raycast(transform.position + new Vector3(m_HalfBounds.x, (m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.up * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), (int)m_GroundLayers);
-        m_BackHit = Physics2D.Raycast(transform.position + new Vector3(-m_HalfBounds.x, (m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.up * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), (int)m_GroundLayers);
+        m_FrontHit = Physics2D.Raycast(transform.position + new Vector3(m_HalfBounds.x, (m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.up * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), m_GroundLayers);
+        m_BackHit = Physics2D.Raycast(transform.position + new Vector3(-m_HalfBounds.x, (m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.up * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), m_GroundLayers);
 
         if (m_FrontHit && m_BackHit)
         {
@@ -186,8 +186,8 @@ public class GravityOld : MonoBehaviour
 
     float CastCeilingRays()
     {
-        m_FrontHit = Physics2D.Raycast(transform.position + new Vector3(m_HalfBounds.x, -(m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.down * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), (int)m_CeilingLayers);
-        m_BackHit = Physics2D.Raycast(transform.position + new Vector3(-m_HalfBounds.x, -(m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.down * Mathf.Sign(m_GravityScale), m_Inset + Mathf.Abs(m_PerFrameVelocity), (int)m_CeilingLayers);
+        m_FrontHit = Physics2D.Raycast(transform.position + new Vector3(m_HalfBounds.x, -(m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.down * m_GravityScale, m_Inset + Mathf.Abs(m_PerFrameVelocity), m_CeilingLayers);
+        m_BackHit = Physics2D.Raycast(transform.position + new Vector3(-m_HalfBounds.x, -(m_HalfBounds.y - m_Inset) * m_GravityScale), Vector2.down * Mathf.Sign(m_GravityScale), m_Inset + Mathf.Abs(m_PerFrameVelocity), m_CeilingLayers);
 
         if (m_FrontHit && m_BackHit)
         {
@@ -219,8 +219,8 @@ public class GravityOld : MonoBehaviour
     /// </summary>
     float CastRays(out RaycastHit2D iHit, out RaycastHit2D jHit, Vector2 castDirection, Vector3 castOrigin1, Vector3 castOrigin2, float distance, LayerMask layers)
     {
-        iHit = Physics2D.Raycast(transform.position + castOrigin1, castDirection, distance + m_Inset, (int)layers);
-        jHit = Physics2D.Raycast(transform.position + castOrigin2, castDirection, distance + m_Inset, (int)layers);
+        iHit = Physics2D.Raycast(transform.position + castOrigin1, castDirection, distance + m_Inset, layers);
+        jHit = Physics2D.Raycast(transform.position + castOrigin2, castDirection, distance + m_Inset, layers);
 
         if (iHit && jHit)
         {
