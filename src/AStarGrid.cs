@@ -56,7 +56,7 @@ public class AStarGrid : MonoBehaviour {
         m_GridSizeY = Mathf.RoundToInt(size.y / m_NodeDiameter);
 
         // Bottom left
-        m_GridSnappedPosition = (Vector3)new Vector3(Mathf.Round(position.x), Mathf.Round(position.y)) - new Vector3(size.x / 2f, size.y / 2f);
+        m_GridSnappedPosition = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y)) - new Vector3(size.x / 2f, size.y / 2f);
         // The array is sized in node counts, so a diameter other than 1 still covers the whole size.
         m_Grid = new Node[m_GridSizeX, m_GridSizeY];
 
@@ -64,13 +64,13 @@ public class AStarGrid : MonoBehaviour {
         for (int y = 0; y < m_GridSizeY; y++) {
             for (int x = 0; x < m_GridSizeX; x++) {
                 Vector3 nodePosition = (Vector3)m_GridSnappedPosition + new Vector3(x * (m_NodeDiameter) + m_NodeRadius, y * (m_NodeDiameter) + m_NodeRadius);
-                bool isCell = false;
+                bool isWall = false;
                 // The probe is a quarter of the node's width, so only walls near the node's centre
                 // mark it.
                 if (Physics2D.OverlapCircle(nodePosition, m_NodeRadius / 2f, m_WallMask)) {
-                    isCell = true;
+                    isWall = true;
                 }
-                m_Grid[x, y] = new Node(isCell, nodePosition, x, y);
+                m_Grid[x, y] = new Node(isWall, nodePosition, x, y);
             }
         }
     }
@@ -173,43 +173,43 @@ public class AStarGrid : MonoBehaviour {
     /// distance gradient.
     /// </summary>
     public void CalculateFlowVector(Node node) {
-        float m_PosX = 0;
-        float m_NegX = 0;
-        float m_PosY = 0;
-        float m_NegY = 0;
+        float posX = 0;
+        float negX = 0;
+        float posY = 0;
+        float negY = 0;
 
-        float m_CalcXAxis = 0;
-        float m_CalcYAxis = 0;
+        float calcXAxis = 0;
+        float calcYAxis = 0;
 
         // Checks
         if (FreeNodeExists(node.GridX - 1, node.GridY)) {
-	        m_NegX += (m_Grid[node.GridX - 1, node.GridY].FlowDistance - node.FlowDistance);
+	        negX += (m_Grid[node.GridX - 1, node.GridY].FlowDistance - node.FlowDistance);
         } else {
-	        m_NegX += 1;
+	        negX += 1;
         }
         
         if (FreeNodeExists(node.GridX + 1, node.GridY)) {
-	        m_PosX += (m_Grid[node.GridX + 1, node.GridY].FlowDistance - node.FlowDistance);
+	        posX += (m_Grid[node.GridX + 1, node.GridY].FlowDistance - node.FlowDistance);
         } else {
-	        m_PosX += 1;
+	        posX += 1;
         }
         
         if (FreeNodeExists(node.GridX, node.GridY + 1)) {
-	        m_PosY += (m_Grid[node.GridX, node.GridY + 1].FlowDistance - node.FlowDistance);
+	        posY += (m_Grid[node.GridX, node.GridY + 1].FlowDistance - node.FlowDistance);
         } else {
-	        m_PosY += 1;
+	        posY += 1;
         }
         
         if (FreeNodeExists(node.GridX, node.GridY - 1)) {
-	        m_NegY += (m_Grid[node.GridX, node.GridY - 1].FlowDistance - node.FlowDistance);
+	        negY += (m_Grid[node.GridX, node.GridY - 1].FlowDistance - node.FlowDistance);
         } else {
-	        m_NegY += 1;
+	        negY += 1;
         }
-        m_CalcXAxis += m_NegX - m_PosX;
-        m_CalcYAxis += m_NegY - m_PosY;
+        calcXAxis += negX - posX;
+        calcYAxis += negY - posY;
 
         // Normalizing a zero vector gives zero, so ties leave the node with no flow.
-        node.FlowVector = new Vector2(m_CalcXAxis, m_CalcYAxis).normalized;
+        node.FlowVector = new Vector2(calcXAxis, calcYAxis).normalized;
 
         // Draw Debug Arrows
         if (BuildConfig.Debug) {

@@ -39,12 +39,12 @@ public class AlignedBulletFirer : MonoBehaviour
     {
         foreach(Transform position in _firingPositions)
         {
-            var obj = PublicVars.instance.ProjPool.GetProj(_projTypes);
-            obj.SetSourceObject(gameObject);
-            obj.transform.position = position.position;
+            var proj = PublicVars.instance.ProjPool.GetProj(_projTypes);
+            proj.SetSourceObject(gameObject);
+            proj.transform.position = position.position;
             // Only the z rotation is copied, keeping the projectile flat in the 2D plane.
-            obj.transform.rotation = Quaternion.Euler(0, 0, position.rotation.eulerAngles.z);
-            obj.Fire(m_FirerSprite);
+            proj.transform.rotation = Quaternion.Euler(0, 0, position.rotation.eulerAngles.z);
+            proj.Fire(m_FirerSprite);
 
         }
     }

@@ -159,7 +159,7 @@ public class Health : MonoBehaviour
         }
         if (m_DeathSpawnRandomSingular.Length > 0)
         {
-            GameObject p = Instantiate(m_DeathSpawnRandomSingular[Random.Range(0, m_DeathSpawnRandomSingular.Length)], transform.position + (Vector3.down * 0.25f), Quaternion.identity);
+            Instantiate(m_DeathSpawnRandomSingular[Random.Range(0, m_DeathSpawnRandomSingular.Length)], transform.position + (Vector3.down * 0.25f), Quaternion.identity);
         }
 
         if (_randomXToSpawn > 0)

@@ -248,12 +248,12 @@ public class Projectile : MonoBehaviour
 
                 // Roguelite player bullets sink from m_Height to the ground over the travel
                 // distance and despawn on landing.
-                float newVarY = Mathf.InverseLerp(/*from*/0, /*to*/_sqrTravelDistance, m_SqrDistFromSpawnPoint);
-                float newY = Mathf.Lerp(m_Height, 0f, newVarY);
+                float travelFraction = Mathf.InverseLerp(/*from*/0, /*to*/_sqrTravelDistance, m_SqrDistFromSpawnPoint);
+                float newY = Mathf.Lerp(m_Height, 0f, travelFraction);
 
                 m_VisualObject.transform.localPosition = Vector3.up * newY;
 
-                if (newVarY >= 1)
+                if (travelFraction >= 1)
                 {
                     Despawn();
                 }
@@ -340,7 +340,7 @@ public class Projectile : MonoBehaviour
             PublicVars.instance.CurrentlyActivePlayerProjectiles.Remove(this);
         }
 
-        if ((int)m_Type == 0)
+        if (m_Type == ProjTypes.player)
         {
             Destroy(this.gameObject);
             return;
@@ -414,7 +414,7 @@ public class Projectile : MonoBehaviour
         }
 
         //Checked to see if this is not a pooled projectile
-        if ((int)m_Type == 0)
+        if (m_Type == ProjTypes.player)
         {
             Destroy(this.gameObject);
             return;
