@@ -289,11 +289,11 @@ public class CameraFollow : MonoBehaviour
 		maxY = _origin.y + maxs.y * SCREEN_HEIGHT;
 
 		// This value is the centre of the room bounds.
-		Vector3 topRightCorner = new Vector3((minX + maxX) / 2, (minY + maxY) / 2);
+		Vector3 roomCentre = new Vector3((minX + maxX) / 2, (minY + maxY) / 2);
 		// The grid covers the rooms inclusively: x from 1 to 2 gives (2 - 1 + 1) * 30 = 60 cells
 		// across.
 		Vector2Int gridSize = new Vector2Int((int)((maxs.x - mins.x + 1) * SCREEN_WIDTH), (int)((maxs.y - mins.y + 1) * SCREEN_HEIGHT));
-		_grid.CreateGrid(gridSize, topRightCorner);
+		_grid.CreateGrid(gridSize, roomCentre);
 
 		_transitionStart = _this.position;
 		// Computed after the new bounds are set, so the end point lies inside the new room.

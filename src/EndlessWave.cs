@@ -115,8 +115,8 @@ public class EndlessWave : MonoBehaviour, IWaveManager
 
         // Crossing the score threshold forces a credit increase at once and also raises the
         // per-step increase.
-        bool _scoreChange = PublicVars.instance.Score.Score > m_SpawnCreditScoreThreshold;
-        if(Time.time > m_SpawnCreditIncreaseTimer + m_SpawnCreditIncreaseInterval || _scoreChange)
+        bool scoreChange = PublicVars.instance.Score.Score > m_SpawnCreditScoreThreshold;
+        if(Time.time > m_SpawnCreditIncreaseTimer + m_SpawnCreditIncreaseInterval || scoreChange)
         {
             m_SpawnCreditIncreaseTimer = Time.time;
 
@@ -129,7 +129,7 @@ public class EndlessWave : MonoBehaviour, IWaveManager
             }
             m_SpawnCredits += m_SpawnCreditsIncrease;
 
-            if (_scoreChange)
+            if (scoreChange)
             {
                 m_SpawnCreditsIncrease += m_SpawnCreditsIncreaseIncrease;
             }
@@ -199,25 +199,25 @@ public class EndlessWave : MonoBehaviour, IWaveManager
     /// </summary>
     private List<GameObject> MakeListOfEnemies()
     {
-        int _tempCreditCounter = 0;
-        List<GameObject> _tempSpawnEnemies = new List<GameObject>();
+        int tempCreditCounter = 0;
+        List<GameObject> tempSpawnEnemies = new List<GameObject>();
         float giveUp = Time.realtimeSinceStartup;
-        while(_tempCreditCounter < Mathf.FloorToInt(m_SpawnCredits) - m_SpawnCreditBuffer && Time.realtimeSinceStartup < giveUp + 5)
+        while(tempCreditCounter < Mathf.FloorToInt(m_SpawnCredits) - m_SpawnCreditBuffer && Time.realtimeSinceStartup < giveUp + 5)
         {
             int index = Random.Range(0, m_Spawners.Length);
             // A spawner is taken only if it is within the per-spawn cap and does not push the
             // total over the credits.
             if (m_Spawners[index].SpawnCredits <= m_MaxCreditPerSpawn &&
-                _tempCreditCounter + m_Spawners[index].SpawnCredits <= Mathf.FloorToInt(m_SpawnCredits))
+                tempCreditCounter + m_Spawners[index].SpawnCredits <= Mathf.FloorToInt(m_SpawnCredits))
             {
-                _tempCreditCounter += m_Spawners[index].SpawnCredits;
-                _tempSpawnEnemies.Add(m_Spawners[index].gameObject);
+                tempCreditCounter += m_Spawners[index].SpawnCredits;
+                tempSpawnEnemies.Add(m_Spawners[index].gameObject);
                 // Live count is raised by each spawner's Repeat here, before the group is actually
                 // spawned.
                 m_LiveEnemies += m_Spawners[index].Repeat;
             }
         }
-        return _tempSpawnEnemies;
+        return tempSpawnEnemies;
     }
 
     public void EnemyDied()

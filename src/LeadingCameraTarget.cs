@@ -52,9 +52,6 @@ public class LeadingCameraTarget : MonoBehaviour
 		// m_MoveTime 2, an effective time of 1 and 0.4s gone, the new time is 2 - 0.6 = 1.4.
 		m_EffectiveMoveTime = m_MoveTime - Mathf.Clamp(m_EffectiveMoveTime - (Time.time - m_Timer),0f,m_MoveTime);
 
-		var oldMoveTime = m_EffectiveMoveTime;
-		var defaultMoveTime = m_MoveTime / 2;
-
 		m_Timer = Time.time;
 	}
 

@@ -114,14 +114,14 @@ public class MusicManager : MonoBehaviour {
 	}
 
 	public void SetAudioPitch(float pitch) {
-		foreach (var m_Audio in m_Audios) {
-			m_Audio.pitch = pitch;
+		foreach (var audioSource in m_Audios) {
+			audioSource.pitch = pitch;
 
 			// jank but stops clicks when we pause
 			if (pitch == 0) {
-				m_Audio.volume = 0;
+				audioSource.volume = 0;
 			} else {
-				m_Audio.volume = 1;
+				audioSource.volume = 1;
 			}
 		}
 	}
