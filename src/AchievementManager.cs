@@ -78,13 +78,13 @@ public class AchievementManager : MonoBehaviour
 				Debug.Log("Received stats and achievements from Steam\n");
 				m_bStatsValid = true;
 
-                var blankValue = 0;
+                var value = 0;
 
                 foreach (Stat stat in _statNames.Keys)
                 {
                     // Caches the server values as this callback reads them.
-                    SteamUserStats.GetStat(_statNames[stat], out blankValue);
-                    statValues[stat] = blankValue;
+                    SteamUserStats.GetStat(_statNames[stat], out value);
+                    statValues[stat] = value;
                 }
 			}
 			else

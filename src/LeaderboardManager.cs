@@ -237,9 +237,9 @@ public class LeaderboardManager : MonoBehaviour
     public static ulong ConvertScoreFromLeaderboard(int input)
     {
         ulong output;
-        ulong input2 = (ulong)input;
+        ulong unsignedInput = (ulong)input;
         int digit = input / 100000000;
-        output = (input2 - (ulong)(digit * 100000000)) * Convert.ToUInt64("1" + new string('0', digit));
+        output = (unsignedInput - (ulong)(digit * 100000000)) * Convert.ToUInt64("1" + new string('0', digit));
 
         return output;
     }

@@ -85,7 +85,7 @@ public class MenuPlayerPrefs : MonoBehaviour {
 		m_MusicText.text = VolumeIntToText(PlayerPrefs.GetInt("MusicVolume"));
 		// Stored volume 0..10 maps to 0..1 on the curve; then -80 dB is silence. Example: 5 gives
 		// Evaluate(0.5), and a result of 0.5 with max 0 lands at -40 dB.
-		float volumeModifier = mVolumeResponseCurve.Evaluate((float)PlayerPrefs.GetInt("MusicVolume") / 10f);
+		float volumeModifier = mVolumeResponseCurve.Evaluate(PlayerPrefs.GetInt("MusicVolume") / 10f);
 		m_AudioMixer.SetFloat("MusicVolume", Mathf.Lerp(-80f, m_MaxMusicVolume, volumeModifier));
 
 		//Handle the SFX category
@@ -93,7 +93,7 @@ public class MenuPlayerPrefs : MonoBehaviour {
 			PlayerPrefs.SetInt("SFXVolume", 10);
 		}
 		m_SFXText.text = VolumeIntToText(PlayerPrefs.GetInt("SFXVolume"));
-		volumeModifier = mVolumeResponseCurve.Evaluate((float)PlayerPrefs.GetInt("SFXVolume") / 10f);
+		volumeModifier = mVolumeResponseCurve.Evaluate(PlayerPrefs.GetInt("SFXVolume") / 10f);
 		m_AudioMixer.SetFloat("SFXVolume", Mathf.Lerp(-80f, m_MaxSFXVolume, volumeModifier));
 
 		//Handle the Neon category

@@ -75,9 +75,9 @@ public class SoundVolumeMenuItem : MenuItem
         var ratio = ((float) _index /_steps);
         
         
-        var ratio2 = _volumeRamp.Evaluate(ratio);
+        var rampedRatio = _volumeRamp.Evaluate(ratio);
         
-        m_AudioMixer.SetFloat(_channelName, Mathf.Lerp(-80, _maxVolume, ratio2));
+        m_AudioMixer.SetFloat(_channelName, Mathf.Lerp(-80, _maxVolume, rampedRatio));
 
         if (_playEffect & change)
         {
