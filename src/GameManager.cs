@@ -55,7 +55,7 @@ public class GameManager : MonoBehaviour
     [SerializeField] private GameObject[] _registeredLevelPieces;
 
     /// <summary>
-    /// Write-only. Nothing shown here reads m_ResetPosition.
+    /// Write-only. Nothing reads m_ResetPosition.
     /// </summary>
     public Vector3 ResetPosition { set { m_ResetPosition = value; } }
 
@@ -153,7 +153,7 @@ public class GameManager : MonoBehaviour
     private int _trinketTotal = 0;
 
     /// <summary>
-    /// Fixed at 4. Nothing shown here changes it.
+    /// Fixed at 4. Nothing changes it.
     /// </summary>
     private int _bossTotal = 4;
 
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
     //practice mode
     private List<Ability> _abilitiesUnlocked = new List<Ability>();
     private List<PortalLocation> _activatedPortals = new List<PortalLocation>();
-    private List<string> _roomssVisited = new List<string>();
+    private List<string> _roomsVisited = new List<string>();
 
     public void UpdateQuickReset(int i)
     {
@@ -560,7 +560,7 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    float newTime = ((float)speed) / ((float)10);
+                    float newTime = (float)speed / 10;
                     Time.timeScale = newTime;
                     PlayerPrefs.SetFloat(GameManager.PREF_TIMESCALE, newTime);
                 }
@@ -798,8 +798,7 @@ public class GameManager : MonoBehaviour
         // overwrites, so elevation always replaces _currentSceneElevation.
         if (resetRestartPos && elevation >= _currentSceneElevation)
         {
-            int newElevation = elevation;
-            _currentSceneElevation = newElevation;
+            _currentSceneElevation = elevation;
         }
         if (sceneTrigger != null)
         {
@@ -1071,7 +1070,7 @@ public class CheckableList<T> {
         if (mech.Count < 1) { return; }
         if (bridge.Count < 1) { return; }
         if (storage.Count < 1) { return; }
-        var d = waste.Count;
+        var wasteCount = waste.Count;
     }
 }
 
